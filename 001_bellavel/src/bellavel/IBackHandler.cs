@@ -1,0 +1,7 @@
+namespace bellavel
+{
+    public interface IBackHandler
+    {
+        bool handleBackPress();
+    }
+}
