@@ -80,7 +80,7 @@ namespace bellavel
         public virtual void OnResumeFragment()
         {
             MainActivity activity = (MainActivity)Activity;
-            activity?.ChangeActiveTab(Resource.Id.TabConsole);
+            activity?.ChangeActiveTab(Resource.Id.console_tab);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

@@ -41,7 +41,7 @@ namespace nornevel {
 		void onControlObjectDeleted(object sender, ControlObjectDeletedArgs e) {
 			ControlObjectDeleted?.Invoke(sender, e);
 			// Rack deletions raise both ControlObjectDeleted and ControlRackDeleted.
-			if(Utils.getObjectType(e.ObjectId) == PbControlObjectType.RACK) {
+			if(Utils.getObjectType(e.ObjectId) == ObjectType.RACK) {
 				ControlRackDeleted?.Invoke(sender, e);
 			}
 		}
@@ -276,7 +276,7 @@ namespace nornevel {
 			}
 			// The connection is closed on any result other than OK, including the timeout and a
 			// response of the wrong kind.
-			if (result != PbResult.OK) {
+			if (result != PbResult.SUCCESS) {
 				connection.close();
 			}
 			return result;
@@ -309,7 +309,7 @@ namespace nornevel {
 			if (tmp is GenericResponseArgs) {
 				result = (tmp as GenericResponseArgs).Result;
 			}
-			if (result != (int)PbResult.OK) {
+			if (result != (int)PbResult.SUCCESS) {
 				return null;
 			}
 			var tmp2 = await getValueExAsync(ValueId.VALUE_ITEM, new IntegerValue(patchId));
@@ -381,7 +381,7 @@ namespace nornevel {
 				var fileStart = (tmp1 as GenericResponseArgs);
 				// The start response must be OK and belong to this download before the streamed
 				// data is awaited.
-				if(fileStart.Result != (int)PbResult.OK || fileStart.SeqId != startSeqId) {
+				if(fileStart.Result != (int)PbResult.SUCCESS || fileStart.SeqId != startSeqId) {
 					return null;
 				}
 			}
@@ -423,7 +423,7 @@ namespace nornevel {
 			EventArgs ret = await taskCompletionSource.Task;
 			if (ret is GenericResponseArgs) {
 				var res = ret as GenericResponseArgs;
-				if(res.Result != (int)PbResult.OK || res.SeqId != getValueExSeqId) {
+				if(res.Result != (int)PbResult.SUCCESS || res.SeqId != getValueExSeqId) {
 					return null;
 				}
 			}

@@ -64,6 +64,24 @@ namespace nornevel
         VALUE_MIDI_NOTE,
         VALUE_PRESET,
         VALUE_IP_ADDRESSES,
+
+        VALUE_PARAMETER_VALUE = VALUE_CONTROL,
+        VALUE_SET_CURRENT_PARAM_ACTIVITY = VALUE_MAPPED_CONTROL,
+        VALUE_PARAMETER_MAPPING_ID_CHANGED = VALUE_MAPPED_CONTROL,
+        VALUE_SEND_NOTE = VALUE_MIDI_NOTE,
+        VALUE_NOTE_CHANGED = VALUE_MIDI_NOTE,
+        VALUE_LOAD_SAVE_PRESET = VALUE_PRESET,
+    }
+
+    public enum Argument
+    {
+        PARAMETER_MAPPING_PARAMETER_ID_ARG = 1,
+    }
+
+    public enum PresetAction
+    {
+        LOAD,
+        SAVE,
     }
 
     public enum PbResult

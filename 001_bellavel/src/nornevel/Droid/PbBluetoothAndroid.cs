@@ -159,7 +159,7 @@ namespace nornevel.Droid
 				return null;
 			}
 
-			if (source == BtDeviceSource.Paired)
+			if (source == BtDeviceSource.Cached)
 			{
 				// Query bonded devices directly
 
