@@ -167,10 +167,11 @@ namespace bellavel
             {
                 // Each octave change discards every key view and builds new ones from scratch.
                 parent.RemoveAllViews();
+                parent.AddView(GetPagerView(inflater, null, parent, parent));
 
                 // Top key is the note just below Octave()*12, and 24 notes are walked downward;
                 // for example Octave() 5 gives notes 59 down to 36.
-                int top = (int)(pianoModel.Octave() * 12 - 1);
+                int top = (int)(pianoModel.OctaveIndex() * 12 - 1);
                 int bottom = top - 23;
 
                 int y = 0;

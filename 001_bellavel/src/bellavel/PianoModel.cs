@@ -51,6 +51,29 @@ namespace bellavel
             new ButtonData(12, "B"),
         };
 
+        public static bool WhiteNote(int note)
+        {
+            return Array.Exists(BottomButtons, b => b.offset == (note % 12 + 12) % 12 + 1);
+        }
+
+        /// <summary>
+        /// Name with the MIDI octave, so 60 is "C4"; notes outside 0 to 127 get an empty name.
+        /// </summary>
+        public static string NoteToName(int note)
+        {
+            if (note < 0 || note > 127)
+            {
+                return "";
+            }
+            int offset = note % 12 + 1;
+            var button = Array.Find(BottomButtons, b => b.offset == offset);
+            if (button.name == null)
+            {
+                button = Array.Find(TopButtons, b => b.offset == offset);
+            }
+            return button.name + (note / 12 - 1);
+        }
+
         private Dictionary<int, int> m_notes = new Dictionary<int, int>();
         public NoteState states = new NoteState();
 

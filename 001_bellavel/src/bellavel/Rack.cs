@@ -257,8 +257,9 @@ namespace bellavel
             {
                 page = new Page();
                 idToPage[pageId] = page;
-                idToPageNew[pageId] = page;
             }
+            // Known pages go in too, or a full module update would drop every page it already had.
+            idToPageNew[pageId] = page;
 
             page.Update(token: token, namesToParams: namesToParams);
         }
@@ -315,7 +316,7 @@ namespace bellavel
         }
     }
 
-    class Rack : Node
+    partial class Rack : Node
     {
         List<Module> list = new List<Module>();
         Dictionary<int, Module> idToModule = new Dictionary<int, Module>();

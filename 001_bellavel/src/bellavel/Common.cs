@@ -1,0 +1,4 @@
+// StartFragment and ConnectionsFragment import this namespace; they use nothing from it.
+namespace bellavel.Common
+{
+}

@@ -1,0 +1,25 @@
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+
+namespace bellavel
+{
+    /// <summary>
+    /// The console of a USB import (MainActivity.ShowUsbConsole passes the system stream filter).
+    /// Tabs stay hidden so the user stays on the import's output, and the title names the import.
+    /// </summary>
+    public class CosnoleUsbFragment : CosnoleFragment
+    {
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            View view = base.OnCreateView(inflater, container, savedInstanceState);
+            view.FindViewById<TextView>(Resource.Id.title)?.SetText(Resource.String.usb_import_title);
+            return view;
+        }
+
+        public override void OnResumeFragment()
+        {
+            (Activity as MainActivity)?.HideTabs();
+        }
+    }
+}
