@@ -98,6 +98,11 @@ namespace Java.Lang
         public Exception(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
+    public class IllegalArgumentException : Exception
+    {
+        public IllegalArgumentException(string message) : base(message) { }
+    }
+
     public interface ICharSequence : IJavaObject
     {
         char CharAt(int index);
