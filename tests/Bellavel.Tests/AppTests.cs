@@ -26,6 +26,7 @@ namespace Bellavel.Tests
             Assert.Equal("MainActivity", Host.Current.GetType().Name);
             Assert.True(Host.WaitFor("scan Button 'Scan'"), Host.Screen());
             Assert.Contains("About", Host.Screen());
+            Assert.Contains(IO.Fabric.Sdk.Android.Fabric.Kits, k => k is Com.Crashlytics.Android.Crashlytics);
         }
     }
 }
