@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace nornevel.Droid
 {
 	/// <summary>
-	/// Holds a delegate under a pinned GCHandle so it stays in place until this wrapper is
-	/// finalized.
+	/// Holds a delegate under a GCHandle so it stays reachable until this wrapper is finalized
+	/// (a delegate cannot be pinned; its native thunk does not move).
 	/// </summary>
 	class PinnedHandler<Delegate>
 	{
@@ -15,7 +15,7 @@ namespace nornevel.Droid
 		public PinnedHandler(Delegate handler)
 		{
 			m_handler = handler;
-			m_pin = GCHandle.Alloc(m_handler, GCHandleType.Pinned);
+			m_pin = GCHandle.Alloc(m_handler, GCHandleType.Normal);
 		}
 
 		public Delegate Handler
