@@ -127,7 +127,7 @@ namespace Android.App
 
         public virtual void OnBackPressed()
         {
-            if (FragmentManager.BackStackEntryCount > 0) FragmentManager.PopBackStack();
+            if (FragmentManager.BackStackEntryCount > 0) FragmentManager.PopBackStackImmediate(null, PopBackStackFlags.None);
             else Finish();
         }
 

@@ -486,6 +486,7 @@ void pb_btconn_fire_recv_available(pb_btconn *conn) {
     while (conn->used >= 20) {
         int head[5];
         memcpy(head, conn->buf, 20);
+        if (head[0] < 20) { conn->used = 0; break; } /* not a packet of ours: drop it */
         if (conn->used < head[0]) break;
         int slen = head[0] - 20;
         char *s = malloc(slen + 1);
@@ -544,12 +545,18 @@ pb_client *pb_client_create(void *a0, void *a1, void *a2, void *a3, void *a4, vo
     return c;
 }
 
-void pb_client_destroy(pb_client *c) { free(c); }
+void pb_client_destroy(pb_client *c) {
+    if (c && c->conn && c->conn->client == c) c->conn->client = NULL; /* its connection may outlive it */
+    free(c);
+}
 
 /* Starts a session over the connection; its answer (onConnected and the generic response with
  * this seq, or ERR_VERSION_INCOMPATIBLE) arrives once the device has read the hello packet. */
 int pb_client_connect(pb_client *c, pb_btconn *conn) {
-    if (!conn || !conn->established()) return 0;
+    if (!conn || !conn->established() || pb_init() != 0) return 0; /* the data folder setting is read again */
+    /* and the device starts from its data folder: nothing deleted, nothing playing */
+    deleted_count = active_cat = active_item = current_category = system_status = 0;
+    load_controls(0);
     c->conn = conn;
     conn->client = c;
     c->connected_state = 1;

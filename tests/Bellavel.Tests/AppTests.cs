@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Bellavel.Runner;
 using Xunit;
 
@@ -10,13 +11,43 @@ namespace Bellavel.Tests
     // Jobs run through the start program's host, as the README starts the app, on the stand-ins' data.
     public class AppTests
     {
+        // The device stand-in is native code: it reads its settings from the C environment.
+        [System.Runtime.InteropServices.DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
+        [System.Runtime.InteropServices.DllImport("libc")] static extern int unsetenv(string name);
+
         public readonly Host Host = new Host(s => { });
+        readonly string home = Path.Combine(Path.GetTempPath(), "bellavel-test-" + Guid.NewGuid().ToString("N"));
 
         public AppTests()
         {
-            string home = Path.Combine(Path.GetTempPath(), "bellavel-test-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("BELLAVEL_HOME", home);
             Environment.SetEnvironmentVariable("BELLAVEL_BLUETOOTH", null);
+            unsetenv("BELLAVEL_DEVICE");
+        }
+
+        void Expect(string text, int timeoutMs = 10000) => Assert.True(Host.WaitFor(text, timeoutMs), "missing " + text + " in\n" + Host.Screen());
+
+        public void Connect()
+        {
+            Host.Start();
+            Expect("'Scan'");
+            Host.Tap("Scan");
+            Expect("'B8:27:EB:3F:2A:10'");
+            Host.TapRow(0);
+            Expect("info_text");
+        }
+
+        // Starts the patch in row n of collection c from the collections tab.
+        public void StartPatch(int c, string name)
+        {
+            Connect();
+            Host.Tap("collections_tab");
+            Expect("'2 patches'");
+            Host.TapRow(c);
+            Expect("'" + name + "'");
+            Host.Tap(name);
+            Expect("patchWebView");
+            Host.Tap("left");
         }
 
         [Fact]
@@ -24,9 +55,138 @@ namespace Bellavel.Tests
         {
             Host.Start();
             Assert.Equal("MainActivity", Host.Current.GetType().Name);
-            Assert.True(Host.WaitFor("scan Button 'Scan'"), Host.Screen());
+            Expect("scan Button 'Scan'");
             Assert.Contains("About", Host.Screen());
             Assert.Contains(IO.Fabric.Sdk.Android.Fabric.Kits, k => k is Com.Crashlytics.Android.Crashlytics);
+        }
+
+        [Fact]
+        public void ScanListsNamedDevicesOnly()
+        {
+            Host.Start();
+            Host.Tap("Scan");
+            Expect("'BellaVel Studio'");
+            Assert.Contains("'BellaVel 3F2A'", Host.Screen());
+            Assert.DoesNotContain("5C:F3:70:11:22:33", Host.Screen());
+        }
+
+        [Fact]
+        public void ConnectShowsDeviceInfoAndIsOfferedNextStart()
+        {
+            Connect();
+            Expect("Server version 1.2.0, hardware version v1.1, serial number PB-000231; IP addresses 192.0.2.10 fd00::10");
+            Assert.Contains("collections_tab", Host.Screen());
+            Host.Start();
+            Expect("text TextView 'BellaVel 3F2A'");
+            Host.Tap("connect");
+            Expect("info_text");
+        }
+
+        [Fact]
+        public void ConnectFailuresShowTheirMessages()
+        {
+            string bt = Path.Combine(home, "bt.json");
+            Directory.CreateDirectory(home);
+            File.WriteAllText(bt, "{\"enabled\": false, \"allowEnable\": false, \"devices\": [{\"name\": \"Gone\", \"address\": \"00:11\"}]}");
+            Environment.SetEnvironmentVariable("BELLAVEL_BLUETOOTH", bt);
+            Host.Start();
+            Host.Tap("Scan");
+            Host.Settle();
+            Assert.DoesNotContain("'Gone'", Host.Screen());
+
+            File.WriteAllText(Path.Combine(home, "preferences.json"), "{}");
+            Environment.SetEnvironmentVariable("BELLAVEL_BLUETOOTH", null);
+            var device = Path.Combine(home, "device");
+            foreach (var f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "device"), "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(device, Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "device"), f));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.WriteAllText(to, File.ReadAllText(f).Replace("compatible=1", "compatible=0"));
+            }
+            setenv("BELLAVEL_DEVICE", device, 1);
+            Host.Start();
+            Host.Tap("Scan");
+            Expect("'B8:27:EB:3F:2A:10'");
+            Host.TapRow(0);
+            Expect("not compatible");
+        }
+
+        [Fact]
+        public void CollectionsShowCategoriesWithCounts()
+        {
+            Connect();
+            Host.Tap("collections_tab");
+            Expect("'Synths'");
+            Assert.Contains("'3 patches'", Host.Screen());
+            Assert.True(Host.Refresh());
+            Expect("'Effects'");
+        }
+
+        [Fact]
+        public void PatchesAreSortedAndSearchFilters()
+        {
+            Connect();
+            Host.Tap("collections_tab");
+            Expect("'Synths'");
+            Host.TapRow(0);
+            Expect("'Bright Keys'");
+            var screen = Host.Screen();
+            Assert.True(screen.IndexOf("'Acid Bass'") < screen.IndexOf("'Aurora Pad'") && screen.IndexOf("'Aurora Pad'") < screen.IndexOf("'Bright Keys'"));
+            Host.Type("searchText", "piano");
+            Expect("'Bright Keys'");
+            Assert.DoesNotContain("'Acid Bass'", Host.Screen());
+            Host.Back();
+            Expect("'Acid Bass'");
+            Assert.Contains("'Synths'", Host.Screen());
+        }
+
+        [Fact]
+        public void StartedPatchShowsInTheActiveTabAndConsole()
+        {
+            StartPatch(1, "Tape Delay");
+            Host.Tap("active_tab");
+            Expect("'Tape Delay'");
+            Host.Tap("console_tab");
+            Expect("Starting Tape Delay");
+        }
+
+        [Fact]
+        public void FailedStartAndDelete()
+        {
+            StartPatch(0, "Acid Bass");
+            Expect("Failed to start the patch");
+            Host.Tap("right");
+            Expect("-- dialog");
+            Host.Tap(Host.Screen().Split('\n').First(l => l.StartsWith("buttons:")).Substring(9).Split(" | ")[0]);
+            Expect("'Aurora Pad'");
+            Assert.DoesNotContain("'Acid Bass'", Host.Screen());
+        }
+
+        [Fact]
+        public void KnobsShowTheActivePatchParameters()
+        {
+            StartPatch(0, "Aurora Pad");
+            Expect("'Cutoff'");
+            Assert.Contains("valueText TextView '0.5'", Host.Screen());
+            Assert.Contains("'Voices'", Host.Screen());
+        }
+
+        [Fact]
+        public void PianoShowsForKeyboardPatches()
+        {
+            StartPatch(0, "Bright Keys");
+            Expect("B3");
+        }
+
+        [Fact]
+        public void ParametersDialogListsMidiControls()
+        {
+            StartPatch(1, "Hall Reverb");
+            Expect("-- dialog");
+            Host.Tap(Host.Screen().Split('\n').First(l => l.StartsWith("buttons:")).Substring(9).Split(" | ")[0]);
+            Expect("'Hall Reverb'");
+            Host.Tap("options");
+            Expect("Mix: CC 91");
         }
     }
 }
