@@ -210,12 +210,14 @@ namespace Android.Views
             {
                 if (v.Visibility != ViewStates.Visible) return;
                 string text = Text(v);
-                bool shown = v.Id != -1 || !string.IsNullOrEmpty(text) || v is Android.Widget.AdapterView || prefix.Length > 0;
+                bool shown = v.Id != -1 || v.Pressed || !string.IsNullOrEmpty(text) || v is Android.Widget.AdapterView || prefix.Length > 0;
                 if (shown)
                 {
                     sb.Append(new string(' ', depth * 2)).Append(prefix).Append(Name(v)).Append(' ').Append(v.GetType().Name);
                     if (!string.IsNullOrEmpty(text)) sb.Append(" '").Append(text.Replace("\n", "\\n")).Append('\'');
+                    if (v is Android.Widget.ImageView img && img.ImageResource != 0) sb.Append(" @").Append(Android.Content.Res.ResourceTable.NameOf(img.ImageResource));
                     if (!v.Enabled) sb.Append(" [disabled]");
+                    if (v.Pressed) sb.Append(" [pressed]");
                     sb.Append('\n');
                     depth++;
                 }
@@ -241,9 +243,12 @@ namespace Android.Views
         // clicks, or the list row it sits in.
         internal static bool Tap(View v, bool longTap = false)
         {
-            float x = v.Width / 2f, y = v.Height / 2f;
+            // At the centre of the innermost view that has a size (v or an ancestor).
+            float x = 0, y = 0;
+            bool sized = false;
             for (; v != null; x += v.Left, y += v.Top, v = v.Parent)
             {
+                if (!sized && v.Width > 0) { x = v.Width / 2f; y = v.Height / 2f; sized = true; }
                 if (!v.Enabled) return false;
                 if (longTap ? v.HasLongClick : v.HasClick) return longTap ? v.PerformLongClick() : v.PerformClick();
                 if (!longTap && v.HasTouch)

@@ -15,11 +15,13 @@ namespace Bellavel.Tests
         [System.Runtime.InteropServices.DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
         [System.Runtime.InteropServices.DllImport("libc")] static extern int unsetenv(string name);
 
-        public readonly Host Host = new Host(s => { });
+        public readonly Host Host;
+        readonly System.Collections.Generic.List<string> printed = new System.Collections.Generic.List<string>();
         readonly string home = Path.Combine(Path.GetTempPath(), "bellavel-test-" + Guid.NewGuid().ToString("N"));
 
         public AppTests()
         {
+            Host = new Host(printed.Add);
             Environment.SetEnvironmentVariable("BELLAVEL_HOME", home);
             Environment.SetEnvironmentVariable("BELLAVEL_BLUETOOTH", null);
             unsetenv("BELLAVEL_DEVICE");
@@ -61,6 +63,22 @@ namespace Bellavel.Tests
         }
 
         [Fact]
+        public void TabsSwitchAndBackFollowsTheStack()
+        {
+            Connect();
+            Host.Tap("collections_tab");
+            Expect("'Synths'");
+            Host.TapRow(0);
+            Expect("'Bright Keys'");
+            Host.Back();
+            Expect("'3 patches'");
+            Host.Tap("home_tab");
+            Expect("info_text");
+            Host.Back();
+            Assert.Contains("info_text", Host.Screen());
+        }
+
+        [Fact]
         public void ScanListsNamedDevicesOnly()
         {
             Host.Start();
@@ -87,12 +105,16 @@ namespace Bellavel.Tests
         {
             string bt = Path.Combine(home, "bt.json");
             Directory.CreateDirectory(home);
-            File.WriteAllText(bt, "{\"enabled\": false, \"allowEnable\": false, \"devices\": [{\"name\": \"Gone\", \"address\": \"00:11\"}]}");
+            File.WriteAllText(Path.Combine(home, "preferences.json"), "{\"device_name\":[\"string\",\"Gone\"],\"device_address\":[\"string\",\"00:11\"]}");
             Environment.SetEnvironmentVariable("BELLAVEL_BLUETOOTH", bt);
+            File.WriteAllText(bt, "{\"enabled\": false, \"allowEnable\": false, \"devices\": []}");
             Host.Start();
-            Host.Tap("Scan");
-            Host.Settle();
-            Assert.DoesNotContain("'Gone'", Host.Screen());
+            Host.Tap("connect");
+            Expect("Bluetooth is turned off");
+            File.WriteAllText(bt, "{\"enabled\": true, \"devices\": []}");
+            Host.Start();
+            Host.Tap("connect");
+            Expect("Could not connect to the device");
 
             File.WriteAllText(Path.Combine(home, "preferences.json"), "{}");
             Environment.SetEnvironmentVariable("BELLAVEL_BLUETOOTH", null);
@@ -148,6 +170,30 @@ namespace Bellavel.Tests
             Expect("'Tape Delay'");
             Host.Tap("console_tab");
             Expect("Starting Tape Delay");
+            Host.Back();
+            Expect("icon ImageView @stop");
+            Host.Tap("left");
+            Expect("icon ImageView @play");
+        }
+
+        [Fact]
+        public void DeviceActionsUsbImportDocumentationHelpDisconnect()
+        {
+            Connect();
+            Host.Tap("Import from USB");
+            Expect("-- dialog: Import from USB?");
+            Host.Tap("Yes");
+            Expect("'Import done: 0 new patches'");
+            Assert.Contains("title TextView 'Import from USB'", Host.Screen());
+            Host.Tap("close");
+            Expect("info_text");
+            Host.Tap("View documentation");
+            Assert.Contains(printed, l => l.StartsWith("started: android.intent.action.VIEW http"));
+            Host.Tap("Help");
+            Expect("Remote control for your sound device");
+            Host.Back();
+            Host.Tap("Disconnect");
+            Expect("'Scan'");
         }
 
         [Fact]
@@ -169,13 +215,41 @@ namespace Bellavel.Tests
             Expect("'Cutoff'");
             Assert.Contains("valueText TextView '0.5'", Host.Screen());
             Assert.Contains("'Voices'", Host.Screen());
+            Host.Tap("seekBar");
+            Expect("valueText TextView '0.96'");
+            Host.Back();
+            Host.Tap("action_tab");
+            Expect("valueText TextView '0.96'");
+
+            Host.Tap("MIDI mapping");
+            Expect("knob_mapping_value TextView '71'");
+            Host.Tap("Clear");
+            Assert.DoesNotContain("'71'", Host.Screen());
+
+            ((bellavel.MainActivity)Host.Current).BellaVel().loadPresetAsync("bright").Wait();
+            Expect("valueText TextView '0.9'");
+            Assert.DoesNotContain("'Resonance'", Host.Screen());
         }
 
         [Fact]
         public void PianoShowsForKeyboardPatches()
         {
             StartPatch(0, "Bright Keys");
-            Expect("B3");
+            Expect("name TextView 'B3'");
+            Host.Tap("+");
+            Expect("name TextView 'B4'");
+            Assert.Contains("\"CurrentOctaveTag\":[\"int\",\"6\"]", File.ReadAllText(Path.Combine(home, "preferences.json")));
+
+            var notes = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            var client = ((bellavel.MainActivity)Host.Current).BellaVel();
+            client.ValueChangedReceived += (o, e) => { if (e.ValueId == (int)nornevel.ValueId.VALUE_NOTE_CHANGED) notes.Enqueue(e.Argument + ":" + e.Value.GetInt()); };
+            Host.Tap("A4");
+            Host.Settle();
+            Assert.True(notes.Any(n => n.StartsWith("69:") && n != "69:0"), string.Join(",", notes) + "\n" + Host.Screen());
+            client.playMidiNoteAsync(67, 100).Wait();
+            Expect("FrameLayout [pressed]");
+            var lines = Host.Screen().Split('\n').ToList();
+            Assert.Contains("'G4'", string.Join("\n", lines.Skip(lines.FindIndex(l => l.EndsWith("FrameLayout [pressed]"))).Take(3)));
         }
 
         [Fact]

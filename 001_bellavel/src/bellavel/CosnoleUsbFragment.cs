@@ -13,7 +13,7 @@ namespace bellavel
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             View view = base.OnCreateView(inflater, container, savedInstanceState);
-            view.FindViewById<TextView>(Resource.Id.title)?.SetText(Resource.String.usb_import_title);
+            view.FindViewById<TextView>(Resource.Id.title)?.SetText(Resource.String.manage_import);
             return view;
         }
 
