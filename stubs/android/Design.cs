@@ -1,5 +1,5 @@
 // Stand-in for the Android host: the support libraries' views: Snackbar (the shown one is held in
-// Snackbar.Current for the host), SwipeRefreshLayout, AppCompatSeekBar.
+// Snackbar.Current for the host, short and long ones close after their time), SwipeRefreshLayout, AppCompatSeekBar.
 using System;
 using Android.Content;
 using Android.Util;
@@ -24,7 +24,13 @@ namespace Android.Support.Design.Widget
         public static Snackbar Make(View view, string text, int duration) => new Snackbar { view = view, Text = text, Duration = duration };
 
         public Snackbar SetAction(string text, Action<View> clicked) { ActionText = text; action = clicked; return this; }
-        public void Show() { Current = this; }
+        // Short and long snackbars close by themselves after their time, through the UI queue.
+        public void Show()
+        {
+            Current = this;
+            if (Duration != LengthIndefinite) Android.OS.Looper.MainLooper?.Post(Dismiss, Duration == LengthShort ? 1500 : Duration == LengthLong ? 2750 : Duration, this);
+        }
+
         public void Dismiss() { if (Current == this) Current = null; }
 
         // The host taps the action button: the action runs and the snackbar closes.

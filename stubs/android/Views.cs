@@ -232,17 +232,28 @@ namespace Android.Views
             return sb.ToString();
         }
 
-        // A visible view whose id name or text equals s (ids first).
-        internal static View Find(View root, string s)
+        // The visible views whose id name or text equals s (ids first), then the clickable spans whose
+        // own text, without its leading delimiter, equals s in a TextView that moves through its links.
+        internal static IEnumerable<(View view, Android.Text.Style.ClickableSpan span)> Matches(View root, string s)
         {
             var all = Visible(root).ToList();
-            return all.FirstOrDefault(v => v.Id != -1 && Name(v) == s) ?? all.FirstOrDefault(v => Text(v)?.Trim() == s);
+            foreach (var v in all) if (v.Id != -1 && Name(v) == s) yield return (v, null);
+            foreach (var v in all) if (Text(v)?.Trim() == s) yield return (v, null);
+            foreach (var t in all.OfType<Android.Widget.TextView>())
+                if (t.MovementMethod is Android.Text.Method.LinkMovementMethod && t.TextFormatted is Android.Text.SpannableStringBuilder b)
+                    foreach (var span in b.Spans)
+                        if (span.What is Android.Text.Style.ClickableSpan c && b.ToString()[span.Start..span.End].TrimStart(' ', ',') == s) yield return (t, c);
         }
 
-        // Taps v like a finger would: the nearest enabled view (v or an ancestor) that handles
-        // clicks, or the list row it sits in.
-        internal static bool Tap(View v, bool longTap = false)
+        // Taps v like a finger would: on the given clickable span of its text, else the nearest enabled
+        // view (v or an ancestor) that handles clicks, or the list row it sits in.
+        internal static bool Tap(View v, bool longTap = false, Android.Text.Style.ClickableSpan span = null)
         {
+            if (span != null && !longTap)
+            {
+                if (v.Enabled) span.OnClick(v);
+                return v.Enabled;
+            }
             // At the centre of the innermost view that has a size (v or an ancestor).
             float x = 0, y = 0;
             bool sized = false;

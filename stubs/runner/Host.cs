@@ -85,26 +85,31 @@ namespace Bellavel.Runner
             return false;
         }
 
-        View Find(string s)
+        // The n-th match (from 0) of "id or text#n" in the open dialog's view, else on the screen;
+        // without the suffix, or where the whole string matches, the first.
+        (View view, Android.Text.Style.ClickableSpan span) Find(string s)
         {
             var d = AndroidHost.Dialog;
-            if (d?.CustomView != null && ViewTree.Find(d.CustomView, s) is View inDialog) return inDialog;
-            var root = AndroidHost.Current?.Content;
-            return root == null || d != null ? null : ViewTree.Find(root, s);
+            var root = d != null ? d.CustomView : AndroidHost.Current?.Content;
+            if (root == null) return default;
+            var all = ViewTree.Matches(root, s).ToList();
+            int n = 0, hash = s.LastIndexOf('#');
+            if (all.Count == 0 && hash > 0 && int.TryParse(s.Substring(hash + 1), out n)) all = ViewTree.Matches(root, s.Substring(0, hash)).ToList();
+            return n >= 0 && n < all.Count ? all[n] : default;
         }
 
-        // Taps a dialog button, the snackbar's action, or a view by id name or text.
+        // Taps a dialog button, the snackbar's action, or a view (or a link in its text) by id name or text.
         public bool Tap(string s) => Step(() =>
         {
             var d = AndroidHost.Dialog;
             int i = d == null ? -1 : d.Buttons.FindIndex(b => b.Text == s);
             if (i >= 0) { d.Press(i); return true; }
             if (Snackbar.Current is Snackbar bar && bar.ActionText == s) { bar.PerformAction(); return true; }
-            var v = Find(s);
-            return v != null && ViewTree.Tap(v);
+            var (v, span) = Find(s);
+            return v != null && ViewTree.Tap(v, false, span);
         });
 
-        public bool LongTap(string s) => Step(() => Find(s) is View v && ViewTree.Tap(v, true));
+        public bool LongTap(string s) => Step(() => Find(s).view is View v && ViewTree.Tap(v, true));
 
         public bool TapRow(int n, string list = null) => Step(() =>
         {
@@ -117,7 +122,7 @@ namespace Bellavel.Runner
 
         public bool Type(string id, string text) => Step(() =>
         {
-            if (!(Find(id) is EditText e)) return false;
+            if (!(Find(id).view is EditText e)) return false;
             e.Text = text;
             return true;
         });

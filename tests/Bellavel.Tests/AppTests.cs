@@ -163,6 +163,26 @@ namespace Bellavel.Tests
         }
 
         [Fact]
+        public void TagsSearchTheirCollection()
+        {
+            Connect();
+            Host.Tap("collections_tab");
+            Expect("'Synths'");
+            Host.TapRow(0);
+            Expect("'Aurora Pad'");
+            Host.Tap("Aurora Pad");
+            Expect("patchWebView");
+            Host.Tap("ambient");
+            Expect("searchText EditText 'ambient'");
+            Assert.DoesNotContain("'Acid Bass'", Host.Screen());
+            Host.Back();
+            Expect("'Acid Bass'");
+            Host.Tap("bass");
+            Expect("searchText EditText 'bass'");
+            Assert.DoesNotContain("'Aurora Pad'", Host.Screen());
+        }
+
+        [Fact]
         public void StartedPatchShowsInTheActiveTabAndConsole()
         {
             StartPatch(1, "Tape Delay");
@@ -200,7 +220,10 @@ namespace Bellavel.Tests
         public void FailedStartAndDelete()
         {
             StartPatch(0, "Acid Bass");
-            Expect("Failed to start the patch");
+            Expect("-- snackbar: Failed to start the patch");
+            System.Threading.Thread.Sleep(1500);
+            Host.Settle();
+            Assert.DoesNotContain("-- snackbar", Host.Screen());
             Host.Tap("right");
             Expect("-- dialog");
             Host.Tap(Host.Screen().Split('\n').First(l => l.StartsWith("buttons:")).Substring(9).Split(" | ")[0]);
@@ -215,16 +238,18 @@ namespace Bellavel.Tests
             Expect("'Cutoff'");
             Assert.Contains("valueText TextView '0.5'", Host.Screen());
             Assert.Contains("'Voices'", Host.Screen());
-            Host.Tap("seekBar");
+            Host.Tap("seekBar#1");
             Expect("valueText TextView '0.96'");
             Host.Back();
             Host.Tap("action_tab");
-            Expect("valueText TextView '0.96'");
+            Expect("'Resonance'\n      valueText TextView '0.96'");
+            Assert.Contains("valueText TextView '0.5'", Host.Screen());
 
             Host.Tap("MIDI mapping");
             Expect("knob_mapping_value TextView '71'");
-            Host.Tap("Clear");
+            Host.Tap("Clear#1");
             Assert.DoesNotContain("'71'", Host.Screen());
+            Assert.Contains("knob_mapping_value TextView '74'", Host.Screen());
 
             ((bellavel.MainActivity)Host.Current).BellaVel().loadPresetAsync("bright").Wait();
             Expect("valueText TextView '0.9'");

@@ -85,6 +85,8 @@ namespace bellavel
 
             ((MainActivity)Activity).SearchForPatches += (string newSearch) =>
             {
+                // A paused or closed list's handler stays subscribed; only the shown list searches.
+                if (searchEditText == null) return;
                 searchEditText.RemoveTextChangedListener(this);
                 searchEditText.Text = newSearch;
                 Search(newSearch);
