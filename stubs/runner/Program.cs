@@ -28,9 +28,11 @@ while ((line = Console.ReadLine()) != null)
         case "back": ok = host.Back(); break;
         case "wait": System.Threading.Thread.Sleep(int.TryParse(arg, out int ms) ? ms : 1000); host.Settle(); break;
         case "screen": break;
-        case "quit": return;
+        case "quit": Environment.Exit(0); break;
         default: Console.WriteLine("commands: tap, long, row, type, refresh, back, screen, wait, quit"); continue;
     }
     if (!ok) Console.WriteLine("(nothing to " + parts[0] + (arg != null ? ": " + arg : "") + ")");
     Console.Write(host.Screen());
 }
+// Like Android ending the app's process: the app's own threads (a connection's reader) end with it.
+Environment.Exit(0);

@@ -100,6 +100,26 @@ namespace Bellavel.Tests
             Expect("info_text");
         }
 
+        // The start program ends, as Android ends the app's process, while the connection's reader still waits.
+        [Theory]
+        [InlineData("tap scan\nrow 0\nwait 300\nquit\n")]
+        [InlineData("tap scan\nrow 0\nwait 300\n")]
+        public void StartProgramEndsWithADeviceConnected(string commands)
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\"")
+            { RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.Environment["BELLAVEL_HOME"] = home;
+            using var program = System.Diagnostics.Process.Start(start);
+            var output = program.StandardOutput.ReadToEndAsync();
+            program.StandardInput.Write(commands);
+            program.StandardInput.Close();
+            bool ended = program.WaitForExit(15000);
+            if (!ended) program.Kill(true);
+            Assert.True(ended, "the program did not end");
+            Assert.Equal(0, program.ExitCode);
+            Assert.Contains("info_text", output.Result);
+        }
+
         [Fact]
         public void ConnectFailuresShowTheirMessages()
         {
