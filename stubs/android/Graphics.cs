@@ -126,6 +126,7 @@ namespace Android.Support.V8.Renderscript
     public class RenderScript : Java.Lang.Object
     {
         public static RenderScript Create(Context context) => new RenderScript();
+        public void Destroy() { }
     }
 
     public class Element : Java.Lang.Object
@@ -140,6 +141,7 @@ namespace Android.Support.V8.Renderscript
         public static Allocation CreateFromBitmap(RenderScript rs, Bitmap b)
             => new Allocation { Pixels = (int[])b.Pixels.Clone(), Width = b.Width, Height = b.Height };
         public void CopyTo(Bitmap b) => Array.Copy(Pixels, b.Pixels, Math.Min(Pixels.Length, b.Pixels.Length));
+        public void Destroy() { Pixels = null; }
     }
 
     public class ScriptIntrinsicBlur : Java.Lang.Object
@@ -149,6 +151,7 @@ namespace Android.Support.V8.Renderscript
         public static ScriptIntrinsicBlur Create(RenderScript rs, Element e) => new ScriptIntrinsicBlur();
         public void SetRadius(float r) { radius = r; }
         public void SetInput(Allocation a) { input = a; }
+        public void Destroy() { input = null; }
 
         // Box blur of each ARGB channel over a (2r+1)^2 window.
         public void ForEach(Allocation output)

@@ -143,6 +143,18 @@ namespace Bellavel.Runner
             return a != null;
         });
 
+        // The home button, and coming back to the app: Android pauses the activity, then resumes it.
+        public bool Home() => Step(() => AndroidHost.Current?.MoveTaskToBack(true) ?? false);
+
+        public bool Return() => Step(() =>
+        {
+            var a = AndroidHost.Current;
+            if (a == null || a.Resumed) return false;
+            AndroidHost.Print("(the app came back to the front)");
+            a.Resume();
+            return true;
+        });
+
         bool Step(Func<bool> f)
         {
             bool ok = Ui(f);

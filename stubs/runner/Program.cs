@@ -26,10 +26,12 @@ while ((line = Console.ReadLine()) != null)
             break;
         case "refresh": ok = host.Refresh(arg); break;
         case "back": ok = host.Back(); break;
+        case "home": ok = host.Home(); break;
+        case "return": ok = host.Return(); break;
         case "wait": System.Threading.Thread.Sleep(int.TryParse(arg, out int ms) ? ms : 1000); host.Settle(); break;
         case "screen": break;
         case "quit": Environment.Exit(0); break;
-        default: Console.WriteLine("commands: tap, long, row, type, refresh, back, screen, wait, quit"); continue;
+        default: Console.WriteLine("commands: tap, long, row, type, refresh, back, home, return, screen, wait, quit"); continue;
     }
     if (!ok) Console.WriteLine("(nothing to " + parts[0] + (arg != null ? ": " + arg : "") + ")");
     Console.Write(host.Screen());

@@ -86,6 +86,16 @@ namespace Bellavel.Tests
             Expect("'BellaVel Studio'");
             Assert.Contains("'BellaVel 3F2A'", Host.Screen());
             Assert.DoesNotContain("5C:F3:70:11:22:33", Host.Screen());
+
+            // A device that a scan finds twice is listed once.
+            string bt = Path.Combine(home, "bt.json");
+            Directory.CreateDirectory(home);
+            File.WriteAllText(bt, "{\"enabled\": true, \"devices\": [{\"name\": \"BellaVel 3F2A\", \"address\": \"B8:27:EB:3F:2A:10\"}, {\"name\": \"BellaVel 3F2A\", \"address\": \"B8:27:EB:3F:2A:10\"}]}");
+            Environment.SetEnvironmentVariable("BELLAVEL_BLUETOOTH", bt);
+            Host.Start();
+            Host.Tap("Scan");
+            Expect("'B8:27:EB:3F:2A:10'");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(Host.Screen(), "'B8:27:EB:3F:2A:10'"));
         }
 
         [Fact]
@@ -118,6 +128,28 @@ namespace Bellavel.Tests
             Assert.True(ended, "the program did not end");
             Assert.Equal(0, program.ExitCode);
             Assert.Contains("info_text", output.Result);
+        }
+
+        // A request still waiting when the device shuts down fails, and so does one sent from its
+        // continuation after the connection is gone.
+        [Fact]
+        public void RequestsEndWhenTheConnectionEnds()
+        {
+            Connect();
+            var client = ((bellavel.MainActivity)Host.Current).BellaVel();
+            System.Threading.Tasks.Task<EventArgs> waiting = null, unsent = null;
+            client.StdStreamDataReceived += (o, e) =>
+            {
+                if (waiting != null) return;
+                waiting = client.getValueAsync((int)nornevel.ValueId.VALUE_SYSTEM_STATUS, 0);
+                waiting.ContinueWith(t => unsent = client.getValueAsync((int)nornevel.ValueId.VALUE_SYSTEM_STATUS, 0), System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
+            };
+            client.execSystemAction(nornevel.SystemAction.SYS_ACTION_SHUTDOWN, new nornevel.Value());
+            Expect("'Scan'");
+            Assert.True(waiting.Wait(5000), "the waiting request never ended");
+            Assert.True(unsent != null && unsent.Wait(5000), "the request that was not sent never ended");
+            Assert.Equal(-1, ((nornevel.GenericResponseArgs)unsent.Result).Result);
+            Assert.DoesNotContain(printed, l => l.StartsWith("crash"));
         }
 
         [Fact]
@@ -180,6 +212,14 @@ namespace Bellavel.Tests
             Host.Back();
             Expect("'Acid Bass'");
             Assert.Contains("'Synths'", Host.Screen());
+
+            // Back after the app was away and came back clears the search box too.
+            Host.Type("searchText", "piano");
+            Expect("'Bright Keys'");
+            Assert.True(Host.Home() && Host.Return());
+            Host.Back();
+            Expect("'Acid Bass'");
+            Assert.Contains("searchText EditText '(Search)'", Host.Screen());
         }
 
         [Fact]
@@ -200,6 +240,8 @@ namespace Bellavel.Tests
             Host.Tap("bass");
             Expect("searchText EditText 'bass'");
             Assert.DoesNotContain("'Aurora Pad'", Host.Screen());
+            // Only the list on screen listens, however often its view was made.
+            Assert.Single(((bellavel.MainActivity)Host.Current).SearchForPatches.GetInvocationList());
         }
 
         [Fact]
@@ -267,6 +309,12 @@ namespace Bellavel.Tests
 
             Host.Tap("MIDI mapping");
             Expect("knob_mapping_value TextView '71'");
+            // Each redraw replaces the controls' handlers on their parameters.
+            foreach (var parameter in ((bellavel.MainActivity)Host.Current).racksModel.CurrentPage().Parameters)
+            {
+                Assert.Single(parameter.ValueChanged.GetInvocationList());
+                Assert.Single(parameter.MappingChanged.GetInvocationList());
+            }
             Host.Tap("Clear#1");
             Assert.DoesNotContain("'71'", Host.Screen());
             Assert.Contains("knob_mapping_value TextView '74'", Host.Screen());
@@ -281,8 +329,11 @@ namespace Bellavel.Tests
         {
             StartPatch(0, "Bright Keys");
             Expect("name TextView 'B3'");
+            Assert.Contains("name TextView 'C2'", Host.Screen());
             Host.Tap("+");
             Expect("name TextView 'B4'");
+            Assert.Contains("name TextView 'C3'", Host.Screen());
+            Assert.Contains("name TextView 'Bright Keys'", Host.Screen());
             Assert.Contains("\"CurrentOctaveTag\":[\"int\",\"6\"]", File.ReadAllText(Path.Combine(home, "preferences.json")));
 
             var notes = new System.Collections.Concurrent.ConcurrentQueue<string>();

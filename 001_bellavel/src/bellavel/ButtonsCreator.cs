@@ -45,7 +45,7 @@ namespace bellavel
         public static void SetTitle(View parent, int text)
         {
             var _text = parent?.FindViewById<TextView>(Resource.Id.titleText);
-            if (_text != null)
+            if (_text != null && text != 0)
             {
                 _text.SetText(text);
             }

@@ -63,8 +63,10 @@ namespace bellavel
         {
             base.OnPause();
 
-            // Drops a queued snap so it cannot run against a paused view.
+            // Drops a queued snap so it cannot run against a paused view; the next output queues a
+            // new one.
             snapingHandler.RemoveCallbacks(snapToBottomAction);
+            snaping = false;
 
             Activity activity = Activity;
             MainActivity mainActivity = (MainActivity)activity;
@@ -151,7 +153,9 @@ namespace bellavel
         {
             Activity?.RunOnUiThread(() =>
             {
-                list.SetSelection(adapter.Count);
+                // The list is null once the view is destroyed, as when a snap queued just before
+                // is still run.
+                list?.SetSelection(adapter.Count);
             });
         }
 

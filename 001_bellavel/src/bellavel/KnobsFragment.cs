@@ -238,6 +238,12 @@ namespace bellavel
         Dictionary<int, View> m_paramViews = new Dictionary<int, View>();
 
         /// <summary>
+        /// Removes the handlers that the views on screen added to their parameters; run on the UI
+        /// thread before a page is rebuilt and when the view is destroyed.
+        /// </summary>
+        List<Action> m_removeParamHandlers = new List<Action>();
+
+        /// <summary>
         /// Handlers are attached and an update is requested only while connected. If not connected,
         /// OnPause still tries to detach handlers that were never added.
         /// </summary>
@@ -269,6 +275,8 @@ namespace bellavel
                     lock (racksModel)
                     {
                         var page = racksModel.CurrentPage();
+                        m_removeParamHandlers.ForEach(remove => remove());
+                        m_removeParamHandlers.Clear();
                         parent.RemoveAllViews();
                         if (page != null)
                         {
@@ -346,6 +354,13 @@ namespace bellavel
                 SetTitle(_view, patch.Name, patch, inflater, parent);
             }
             return _view;
+        }
+
+        public override void OnDestroyView()
+        {
+            m_removeParamHandlers.ForEach(remove => remove());
+            m_removeParamHandlers.Clear();
+            base.OnDestroyView();
         }
       
         private void MarkForMapping(View knob)
@@ -429,11 +444,13 @@ namespace bellavel
                 };
             }
 
-            // This subscription is added on every redraw and is never removed.
-            parameter.ValueChanged += (float value) =>
+            // Removed again before the next redraw.
+            Action<float> valueChanged = (float value) =>
             {
                 progress.SetProgressF(value, false);
             };
+            parameter.ValueChanged += valueChanged;
+            m_removeParamHandlers.Add(() => parameter.ValueChanged -= valueChanged);
 
             return view;
         }
@@ -481,7 +498,7 @@ namespace bellavel
                 {
                     clear.Visibility = ViewStates.Gone;
                 }
-                parameter.MappingChanged += delegate (int? value)
+                Action<int?> mappingChanged = delegate (int? value)
                 {
                     this.Activity?.RunOnUiThread(() =>
                     {
@@ -496,6 +513,8 @@ namespace bellavel
                         }
                     });
                 };
+                parameter.MappingChanged += mappingChanged;
+                m_removeParamHandlers.Add(() => parameter.MappingChanged -= mappingChanged);
 
                 // Tapping a control that is already selected deselects it and sets the mapping id
                 // to 0. Tapping any other control selects it and asks the device to start mapping
@@ -608,7 +627,7 @@ namespace bellavel
                 };
             }
 
-            parameter.ValueChanged += (float value) =>
+            Action<float> valueChanged = (float value) =>
             {
                 this.Activity?.RunOnUiThread(() =>
                 {
@@ -626,6 +645,8 @@ namespace bellavel
                     progress_back.Selected = parameter.value == parameter.max;
                 });
             };
+            parameter.ValueChanged += valueChanged;
+            m_removeParamHandlers.Add(() => parameter.ValueChanged -= valueChanged);
 
             return row;
         }
@@ -726,7 +747,7 @@ namespace bellavel
                 };
             }
 
-            parameter.ValueChanged += (float value) =>
+            Action<float> valueChanged = (float value) =>
             {
                 this.Activity?.RunOnUiThread(() =>
                 {
@@ -734,6 +755,8 @@ namespace bellavel
                     progress.SetProgressNormalized(1.0f - progress.model.NormalizedProgress(), false);
                 });
             };
+            parameter.ValueChanged += valueChanged;
+            m_removeParamHandlers.Add(() => parameter.ValueChanged -= valueChanged);
 
             return row;
         }

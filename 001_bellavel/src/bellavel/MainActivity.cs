@@ -1035,7 +1035,7 @@ namespace bellavel
             int index;
             while ((index = line.IndexOf("\n")) != -1)
             {
-                console.Add(new StdStreamDataArgs(e.Type, System.Text.Encoding.ASCII.GetBytes(line.Substring(0, index))));
+                console.Add(new StdStreamDataArgs(e.Type, System.Text.Encoding.UTF8.GetBytes(line.Substring(0, index))));
                 line = line.Substring(index + 1);
             }
             // Whatever follows the last newline is kept for the next chunk of the same stream.
@@ -1400,6 +1400,8 @@ namespace bellavel
             // A non-zero result is a failure code that is shown to the user inside the message.
             if (res != 0)
             {
+                // Nothing new started: the flag follows the patch that is still active, if any.
+                Data.ActyvePatchStarted = Data.ActivePatch != null;
                 HideSpinner();
                 string errorMessage = string.Format(GetString(Resource.String.failed_start_item), res);
                 Android.Support.Design.Widget.Snackbar snackbar = Android.Support.Design.Widget.Snackbar.Make(FindViewById(Android.Resource.Id.Content), errorMessage, (int)Android.Support.Design.Widget.Snackbar.LengthShort);

@@ -29,15 +29,27 @@ namespace bellavel
             input.SetInput(inAlloc);
             input.ForEach(outAlloc);
             outAlloc.CopyTo(bitmap);
+            // The RenderScript context and its allocations hold native memory until destroyed.
+            inAlloc.Destroy();
+            outAlloc.Destroy();
+            input.Destroy();
+            rs.Destroy();
             return bitmap;
         }
 
-        static async void GetBitmap(MainActivity activity, string url, View blur) {
-		    var bitmap = await Task.Run(() => {
-		        var custom = MainActivity.picasso.Load(url).Get();
-		        return Blur(activity, custom, 0.1f, 5);
-		    });
-		    if (blur != null) {
+        static async void GetBitmap(MainActivity activity, string url, View blur, CustomImageView imageView) {
+		    Bitmap bitmap;
+		    try {
+		        bitmap = await Task.Run(() => {
+		            var custom = MainActivity.picasso.Load(url).Get();
+		            return Blur(activity, custom, 0.1f, 5);
+		        });
+		    } catch (Exception) {
+		        // A failed download leaves the row without its blurred background.
+		        return;
+		    }
+		    // A row recycled for another patch meanwhile keeps its own background.
+		    if (blur != null && imageView.pathInServer == url) {
 		        blur.Background = new BitmapDrawable(activity.Resources, bitmap);
 		        blur.Visibility = ViewStates.Visible;
 		    }
@@ -96,7 +108,7 @@ namespace bellavel
                                         fade.Visibility = ViewStates.Visible;
                                     }
                                     
-                                    GetBitmap(activity, url, blur);
+                                    GetBitmap(activity, url, blur, imageView);
                                 }
                             }
                             else

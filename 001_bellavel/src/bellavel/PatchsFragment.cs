@@ -40,6 +40,12 @@ namespace bellavel
 
         PatchsOrderedByFirstLetterAdapter adapter = null;
 
+        /// <summary>
+        /// This view's handler on the activity's SearchForPatches, removed when the view is
+        /// destroyed.
+        /// </summary>
+        Action<string> searchForPatches = null;
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -83,17 +89,28 @@ namespace bellavel
             adapter = new PatchsOrderedByFirstLetterAdapter(inflater, (MainActivity)Activity);
             list.Adapter = adapter;
 
-            ((MainActivity)Activity).SearchForPatches += (string newSearch) =>
+            searchForPatches = (string newSearch) =>
             {
-                // A paused or closed list's handler stays subscribed; only the shown list searches.
+                // A paused list's handler stays subscribed; only the shown list searches.
                 if (searchEditText == null) return;
                 searchEditText.RemoveTextChangedListener(this);
                 searchEditText.Text = newSearch;
                 Search(newSearch);
                 searchEditText.AddTextChangedListener(this);
             };
+            ((MainActivity)Activity).SearchForPatches += searchForPatches;
 
             return view;
+        }
+
+        public override void OnDestroyView()
+        {
+            MainActivity mainActivity = (MainActivity)Activity;
+            if (mainActivity != null)
+            {
+                mainActivity.SearchForPatches -= searchForPatches;
+            }
+            base.OnDestroyView();
         }
 
         int GetCategory()
@@ -257,6 +274,9 @@ namespace bellavel
 
             Activity activity = Activity;
             MainActivity mainActivity = (MainActivity)activity;
+
+            // Found again, since OnPause clears it while the view stays.
+            searchEditText = View?.FindViewById<EditText>(Resource.Id.searchText);
 
             if (mainActivity != null)
             {

@@ -121,7 +121,7 @@ namespace bellavel
             // View is null before OnCreateView and after the view is destroyed; model events can
             // still arrive then.
             if(View != null)
-                ShowPage(pianoModel.OctaveIndex(), LayoutInflater.From(Activity), (ViewGroup)View);
+                ShowPage(pianoModel.OctaveIndex(), LayoutInflater.From(Activity), View.FindViewById<ViewGroup>(Resource.Id.keyboard));
         }
 
         private void ButtonStateChanged(int note, int value)
@@ -176,7 +176,7 @@ namespace bellavel
 
                 int y = 0;
 
-                for (int i = top; i > bottom; --i)
+                for (int i = top; i >= bottom; --i)
                 {
                     // Notes below 0 or from 127 up are skipped, so the lowest and highest octaves
                     // show partial keyboards.

@@ -160,8 +160,9 @@ namespace bellavel
                 token = tokenSource.Token;
                 // The token is captured by the lambda, and the check also covers a cancel that
                 // comes after the delay has already run.
-                oldEventRequest = Task.Delay(1000, token).ContinueWith((t) => {
-                    if (!t.IsCanceled && !token.IsCancellationRequested)
+                var eventToken = token;
+                oldEventRequest = Task.Delay(1000, eventToken).ContinueWith((t) => {
+                    if (!t.IsCanceled && !eventToken.IsCancellationRequested)
                     {
                         PageChanged?.Invoke(CurrentPageIndex());
                     }
@@ -415,8 +416,12 @@ namespace bellavel
                 return;
             }
 
-            // The lookup runs without the lock, so it can race with updates made on other threads.
-            var node = this.racks.FindObjectById(e.ObjectId);
+            // The lookup takes the lock that guards updates made on other threads.
+            Node node;
+            lock (this)
+            {
+                node = this.racks.FindObjectById(e.ObjectId);
+            }
             if (node != null)
             {
                 // already exists, ignore

@@ -42,10 +42,11 @@ namespace bellavel {
 
         /// <summary>
         /// A fade starts only from a settled state. During HIDE or SHOW this returns without
-        /// acting, and the request is picked up after the fade ends.
+        /// acting, and the request is picked up after the fade ends; before the spinner view is
+        /// set, the state stays settled.
         /// </summary>
         private void UpdateAnimationState() {
-            if (animationState == animationStateLast) {
+            if (animationState == animationStateLast || spinner == null) {
                 return;
             }
 

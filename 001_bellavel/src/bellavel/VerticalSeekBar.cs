@@ -107,7 +107,7 @@ namespace bellavel
                 return false;
 
             // A drag that leaves the bar's span is dropped without changing the value.
-            if (e.Action == MotionEventActions.Move && (e.GetY() < (float)Top || (float)Bottom < e.GetY()))
+            if (e.Action == MotionEventActions.Move && (e.GetY() < 0 || (float)Height < e.GetY()))
                 return false;
 
 

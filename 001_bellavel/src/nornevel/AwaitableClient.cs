@@ -106,19 +106,25 @@ namespace nornevel {
 			PbLog.debug($"AW::onDisconnected({sender}, {e})");
 			// Every pending transfer and request is failed before Disconnected is raised, so no
 			// awaiting caller is left hanging.
+			// They are taken out under the locks and failed outside them, since a continuation may
+			// run synchronously here and send another request.
+			List<Transfer> transfers;
 			lock (m_transferCompletions) {
-				foreach (var transfer in m_transferCompletions) {
-					transfer.Value.TaskCompletionSource.SetResult(-1);
-				}
+				transfers = new List<Transfer>(m_transferCompletions.Values);
 				m_transferCompletions.Clear();
 			}
+			foreach (var transfer in transfers) {
+				transfer.TaskCompletionSource.SetResult(-1);
+			}
+			List<TaskCompletionSource<EventArgs>> completions;
 			lock(m_completions) {
-				foreach (var completion in m_completions) {
-					// The failure carries sequence id 0, so callers that compare the response id
-					// against their own treat it as a failure.
-					completion.Value.SetResult(new GenericResponseArgs(0, -1));
-				}
+				completions = new List<TaskCompletionSource<EventArgs>>(m_completions.Values);
 				m_completions.Clear();
+			}
+			foreach (var completion in completions) {
+				// The failure carries sequence id 0, so callers that compare the response id
+				// against their own treat it as a failure.
+				completion.SetResult(new GenericResponseArgs(0, -1));
 			}
 			Disconnected?.Invoke(sender, e);
 		}
@@ -224,7 +230,12 @@ namespace nornevel {
 			TaskCompletionSource<EventArgs> tcs = new TaskCompletionSource<EventArgs>();
 			lock (m_completions) {
 				int seqId = m_client.setValue(valueId, arg, value);
-				m_completions[seqId] = tcs;
+				if (seqId != 0) {
+					m_completions[seqId] = tcs;
+				}
+				else {
+					tcs.SetResult(new GenericResponseArgs(0, -1));
+				}
 			}
 			PbLog.debug($"AC::setValueAsync() done");
 			return tcs.Task;
@@ -235,7 +246,12 @@ namespace nornevel {
 			TaskCompletionSource<EventArgs> tcs = new TaskCompletionSource<EventArgs>();
 			lock (m_completions) {
 				int seqId = m_client.getValue(valueId, arg);
-				m_completions[seqId] = tcs;
+				if (seqId != 0) {
+					m_completions[seqId] = tcs;
+				}
+				else {
+					tcs.SetResult(new GenericResponseArgs(0, -1));
+				}
 			}
 			PbLog.debug($"AC::getValueAsync() done");
 			return tcs.Task;
@@ -469,7 +485,12 @@ namespace nornevel {
 			TaskCompletionSource<EventArgs> tcs = new TaskCompletionSource<EventArgs>();
 			lock (m_completions) {
 				int seqId = m_client.execSystemAction(action, arg);
-				m_completions[seqId] = tcs;
+				if (seqId != 0) {
+					m_completions[seqId] = tcs;
+				}
+				else {
+					tcs.SetResult(new GenericResponseArgs(0, -1));
+				}
 			}
 			PbLog.debug($"AC::execSystemActionAsync() done");
 			return tcs.Task;
@@ -479,7 +500,12 @@ namespace nornevel {
 			TaskCompletionSource<EventArgs> taskCompletionSource = new TaskCompletionSource<EventArgs>();
 			lock (m_completions) {
 				int seqId = m_client.startItem(categoryId, itemId);
-				m_completions[seqId] = taskCompletionSource;
+				if (seqId != 0) {
+					m_completions[seqId] = taskCompletionSource;
+				}
+				else {
+					taskCompletionSource.SetResult(new GenericResponseArgs(0, -1));
+				}
 			}
 			var result = await taskCompletionSource.Task;
 			int ret = -1;
@@ -493,7 +519,12 @@ namespace nornevel {
 			TaskCompletionSource<EventArgs> taskCompletionSource = new TaskCompletionSource<EventArgs>();
 			lock (m_completions) {
 				int seqId = m_client.deleteItem(categoryId, itemId);
-				m_completions[seqId] = taskCompletionSource;
+				if (seqId != 0) {
+					m_completions[seqId] = taskCompletionSource;
+				}
+				else {
+					taskCompletionSource.SetResult(new GenericResponseArgs(0, -1));
+				}
 			}
 			var result = await taskCompletionSource.Task;
 			int ret = -1;
@@ -521,7 +552,12 @@ namespace nornevel {
 			TaskCompletionSource<EventArgs> taskCompletionSource = new TaskCompletionSource<EventArgs>();
 			lock (m_completions) {
 				int seqId = setControlValue(paramId, rackId, moduleId, value);
-				m_completions[seqId] = taskCompletionSource;
+				if (seqId != 0) {
+					m_completions[seqId] = taskCompletionSource;
+				}
+				else {
+					taskCompletionSource.SetResult(new GenericResponseArgs(0, -1));
+				}
 			}
 			var result = await taskCompletionSource.Task;
 			int ret = -1;
@@ -539,7 +575,12 @@ namespace nornevel {
 			TaskCompletionSource<EventArgs> taskCompletionSource = new TaskCompletionSource<EventArgs>();
 			lock (m_completions) {
 				int seqId = req();
-				m_completions[seqId] = taskCompletionSource;
+				if (seqId != 0) {
+					m_completions[seqId] = taskCompletionSource;
+				}
+				else {
+					taskCompletionSource.SetResult(new GenericResponseArgs(0, -1));
+				}
 			}
 			var result = await taskCompletionSource.Task;
 			int ret = -1;

@@ -21,5 +21,10 @@ namespace nornevel {
 		public bool Equals(PbBtDevice other) {
 			return other != null && Name == other.Name && Address == other.Address;
 		}
+
+		// Equal devices hash alike, so a HashSet keeps one of them.
+		public override int GetHashCode() {
+			return (Name ?? "").GetHashCode() ^ (Address ?? "").GetHashCode();
+		}
 	}
 }

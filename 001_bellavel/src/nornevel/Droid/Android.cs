@@ -30,6 +30,10 @@ namespace nornevel.Droid {
                         // the loop still raises RecvAvailable so the consumer can drain it.
                         if(m_used < m_readBuffer.Length) {
                             int read = m_input.Read(m_readBuffer, m_used, m_readBuffer.Length - m_used);
+                            // 0 is the end of the stream: the remote side closed the connection.
+                            if(read == 0) {
+                                break;
+                            }
                             m_used += read;
                         }
                         RecvAvailable?.Invoke(this, EventArgs.Empty);
@@ -37,8 +41,8 @@ namespace nornevel.Droid {
                 } catch(Exception e) {
                     Trace.WriteLine(e.ToString());
                 }
-                // The loop only ends by an exception. Disconnected is raised with error 0 before
-                // close, so handlers still see IsEstablished as true.
+                // The loop ends by an exception or the end of the stream. Disconnected is raised with
+                // error 0 before close, so handlers still see IsEstablished as true.
                 Disconnected?.Invoke(this, new DisconnectedArgs(0));
                 close();
             });

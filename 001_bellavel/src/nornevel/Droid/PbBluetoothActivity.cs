@@ -144,8 +144,11 @@ namespace nornevel.Droid
                     grantResults[1] == Permission.Granted &&
                     grantResults[2] == Permission.Granted;
 
-                m_permissionsCompletion.SetResult(success);
+                // Cleared before SetResult, as in OnActivityResult, so code continuing from the
+                // task can start a new request.
+                var comp = m_permissionsCompletion;
                 m_permissionsCompletion = null;
+                comp.SetResult(success);
 
                 if (success)
                 {
