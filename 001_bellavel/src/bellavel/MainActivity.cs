@@ -497,7 +497,7 @@ namespace bellavel
                             frag = new CosnoleFragment();
                             // The tab console and the USB console filter by different stream-type
                             // sets.
-                            arguments.PutIntArray(CosnoleFragment.FilterParam, new int[] { 1, 2 });
+                            arguments.PutIntArray(CosnoleFragment.FilterParam, new int[] { (int)StreamType.STREAM_STDOUT, (int)StreamType.STREAM_STDERR });
                             frag.Arguments = arguments;
                         }
                         break;
@@ -803,7 +803,7 @@ namespace bellavel
 
         public async void PullSystemState(Action<int> result)
         {
-            var eventArgs = await bellavel.getValueAsync(206, 0);
+            var eventArgs = await bellavel.getValueAsync((int)ValueId.VALUE_SYSTEM_STATUS, 0);
             if (eventArgs is ValueResponseArgs)
             {
                 int state = ((ValueResponseArgs)eventArgs).Value.GetInt();
@@ -1050,7 +1050,7 @@ namespace bellavel
         private void Bellavel_ValueChangedReceived(object sender, ValueChangedArgs e)
         {
             System.Diagnostics.Trace.WriteLine($"Bellavel_ValueChangedReceived({e.ToString()})");
-            if (e.ValueId == 205) //LOAD_ITEM
+            if (e.ValueId == (int)ValueId.VALUE_ACTIVE_ITEM)
             {
                 // A non-empty value means an item was loaded, so the old console output is cleared
                 // for it. An empty value means playback stopped.
@@ -1084,7 +1084,7 @@ namespace bellavel
 
                 return;
             }
-            else if (e.ValueId == 206) //SYSTEM_STATUS
+            else if (e.ValueId == (int)ValueId.VALUE_SYSTEM_STATUS)
             {
                 int state = e.Value.GetInt();
                 // Cached collections and patches are dropped so they are fetched again.
@@ -1094,7 +1094,7 @@ namespace bellavel
                 }
                 SystemStatusChanged?.Invoke(state);
                 return;
-            } else if (e.ValueId == 211)//SYS_PI_INFO
+            } else if (e.ValueId == (int)ValueId.VALUE_IP_ADDRESSES)
             {
                 string ips = e.Value.GetString();
                 Data.UpdateIPs(ips);
@@ -1136,7 +1136,7 @@ namespace bellavel
             ClearConsole();
             Data.Update(e);
             // The addresses are requested once at connect. Later changes arrive as value updates.
-            EventArgs eventArgs = await bellavel.getValueAsync(211, 0);
+            EventArgs eventArgs = await bellavel.getValueAsync((int)ValueId.VALUE_IP_ADDRESSES, 0);
             if (eventArgs is ValueResponseArgs) {
                 string ips = ((ValueResponseArgs)eventArgs).Value.GetString();
 
@@ -1286,7 +1286,7 @@ namespace bellavel
             HideTabs();
             Bundle arguments = new Bundle();
             CosnoleUsbFragment frag = new CosnoleUsbFragment();
-            arguments.PutIntArray(CosnoleFragment.FilterParam, new int[] { 3, 4 });
+            arguments.PutIntArray(CosnoleFragment.FilterParam, new int[] { (int)StreamType.STREAM_SYS_STDOUT, (int)StreamType.STREAM_SYS_STDERR });
             frag.Arguments = arguments;
             PushFragment(frag, null, FragmentTransit.FragmentFade);
         }

@@ -320,7 +320,7 @@ namespace nornevel {
 		public async Task<string> getItemDetailsAsync(int categoryId, int patchId) {
 			PbLog.debug($"CQ::getItemDetails() called");
 			// The category is set first; the item lookup only runs if the device accepts it.
-			EventArgs tmp = await setValueAsync(204, 0, new IntegerValue(categoryId));
+			EventArgs tmp = await setValueAsync((int)ValueId.VALUE_CURRENT_CATEGORY, 0, new IntegerValue(categoryId));
 			int result = -1;
 			if (tmp is GenericResponseArgs) {
 				result = (tmp as GenericResponseArgs).Result;
