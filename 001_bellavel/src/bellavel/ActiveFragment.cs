@@ -63,14 +63,14 @@ namespace bellavel
         {
             base.OnPause();
             MainActivity activity = (MainActivity)Activity;
-            activity.ActyvePatchChanged -= ActyvePatchChanged;
+            activity.ActivePatchChanged -= ActivePatchChanged;
         }
 
         public override void OnResume()
         {
             base.OnResume();
             MainActivity activity = (MainActivity)Activity;
-            activity.ActyvePatchChanged += ActyvePatchChanged;
+            activity.ActivePatchChanged += ActivePatchChanged;
 
             UpdateState();
 
@@ -80,7 +80,7 @@ namespace bellavel
             }
         }
 
-        void ActyvePatchChanged(JToken status)
+        void ActivePatchChanged(JToken status)
         {
             if (View != null)
             {

@@ -102,7 +102,7 @@ namespace bellavel
 			switch (id)
 			{
 				case Resource.String.manage_import:
-					(Activity as MainActivity)?.ImportFormUsb();
+					(Activity as MainActivity)?.ImportFromUsb();
 					break;
 				case Resource.String.options_view_documentation:
 					(Activity as MainActivity)?.ShowDocumentationPage();

@@ -80,7 +80,7 @@ namespace bellavel
             // GetItemId returns the position, so the id indexes straight into the adapter's
             // current list.
             PbBtDevice device = adapter.GetDevice((int)e.Id);
-            (Activity as MainActivity)?.ConnnectTo(device);
+            (Activity as MainActivity)?.ConnectTo(device);
         }
 
         /// <summary>

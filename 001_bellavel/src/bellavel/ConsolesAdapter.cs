@@ -10,7 +10,7 @@ using nornevel;
 namespace bellavel
 {
     /// <summary>
-    /// Console lines kept incrementally: each update appends only source lines past lastReaded,
+    /// Console lines kept incrementally: each update appends only source lines past lastRead,
     /// filtered by stream type.
     /// </summary>
     public class ConsolesAdapter : BaseAdapter
@@ -22,7 +22,7 @@ namespace bellavel
         /// <summary>
         /// Number of source lines already consumed, counted before filtering.
         /// </summary>
-        int lastReaded = 0;
+        int lastRead = 0;
 
         public ConsolesAdapter(LayoutInflater inflater)
         {
@@ -33,19 +33,19 @@ namespace bellavel
         {
             // An empty or shorter source list means the output was reset, so the adapter starts
             // over.
-            if (lines.Count == 0 || lines.Count < lastReaded)
+            if (lines.Count == 0 || lines.Count < lastRead)
             {
-                lastReaded = 0;
+                lastRead = 0;
                 this.lines.Clear();
             }
 
-            List<StdStreamDataArgs> toAdd = lines.GetRange(lastReaded, lines.Count - lastReaded);
+            List<StdStreamDataArgs> toAdd = lines.GetRange(lastRead, lines.Count - lastRead);
             toAdd.RemoveAll((args) => 
             {
                 return !filter.Contains((int)args.Type);
             });
             this.lines.AddRange(toAdd);
-            lastReaded = lines.Count;
+            lastRead = lines.Count;
             NotifyDataSetChanged();
         }
 

@@ -32,7 +32,7 @@ namespace bellavel
         /// Set before the device confirms a start (see MainActivity.StartPatch) and corrected by
         /// UpdateActive once the active item is fetched.
         /// </summary>
-        public bool ActyvePatchStarted { get; set; }
+        public bool ActivePatchStarted { get; set; }
 
         /// <summary>
         /// True until categories are fetched, and again after a boot or a USB import.
@@ -40,7 +40,7 @@ namespace bellavel
         public bool NeedToUpdateCategories { get; set; } = true;
 
         public JToken ActivePatch { get { lock (sync) return activePatch; } }
-        public int ActyvePatchUID => ((Patch)ActivePatch).UID;
+        public int ActivePatchUID => ((Patch)ActivePatch).UID;
         public JToken LastPatchOpened { get { lock (sync) return lastPatchOpened; } }
         public JArray Categories { get { lock (sync) return categories; } }
 
@@ -67,7 +67,7 @@ namespace bellavel
         public void UpdateActive(JToken patch)
         {
             lock (sync) activePatch = (patch != null && patch.Type == JTokenType.Object) ? patch : null;
-            ActyvePatchStarted = ActivePatch != null;
+            ActivePatchStarted = ActivePatch != null;
         }
 
         public Category CategoryById(int id)

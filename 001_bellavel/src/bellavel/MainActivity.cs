@@ -39,7 +39,7 @@ namespace bellavel
         internal Data Data { get; private set; } = new Data();
         public static Picasso picasso;
 
-        const int coolDonwTime = 200;
+        const int coolDownTime = 200;
         const bool backAsBrowser = true;
         public const bool backInFirstTabs = true;
 
@@ -80,7 +80,7 @@ namespace bellavel
         public Action<List<StdStreamDataArgs>> ConsoleChanged = null;
         public Action<int> SystemStatusChanged = null;
         public Action<string> IPsChanged = null;
-        public Action<JToken> ActyvePatchChanged = null;
+        public Action<JToken> ActivePatchChanged = null;
 
         public Action<string> SearchForPatches = null;
 
@@ -192,9 +192,9 @@ namespace bellavel
         {
             catchInput = true;
 
-            // The flag is cleared on a thread-pool continuation after coolDonwTime ms (200), which
+            // The flag is cleared on a thread-pool continuation after coolDownTime ms (200), which
             // rejects double taps during transitions.
-            Task.Delay(coolDonwTime).ContinueWith(t => catchInput = false);
+            Task.Delay(coolDownTime).ContinueWith(t => catchInput = false);
         }
 
         public void BlockInput()
@@ -311,7 +311,7 @@ namespace bellavel
             // current one.
             if (view.Id == Resource.Id.active_tab || view.Id == Resource.Id.action_tab)
             {
-                if (!Data.ActyvePatchStarted)
+                if (!Data.ActivePatchStarted)
                 {
                     DisableTab(view);
                     return;
@@ -340,16 +340,16 @@ namespace bellavel
 
         private void TabActiveIcon(bool active)
         {
-            TabActiveIconStoped(active);
+            TabActiveIconStopped(active);
         }
 
-        public void ShowCollectionsOrPathes()
+        public void ShowCollectionsOrPatches()
         {
             GoToTab(Tab.COLLECTIONS);
             ShowTabs();
         }
 
-        private void TabActiveIconStoped(bool active)
+        private void TabActiveIconStopped(bool active)
         {
             View tab;
             if (active)
@@ -388,7 +388,7 @@ namespace bellavel
                 if (currentTab == Tab.ACTIVE)
                 {
                     ChangeActiveTab(TabToResource(Tab.COLLECTIONS));
-                    UpdateTabsFromFragmen(TopFragment());
+                    UpdateTabsFromFragment(TopFragment());
                 }
                 else
                 {
@@ -438,7 +438,7 @@ namespace bellavel
             }
             if (frag is ConnectedFragment)
                 return Tab.HOME;
-            if (frag is CosnoleFragment)
+            if (frag is ConsoleFragment)
                 return Tab.CONSOLE;
             if (frag is KnobsFragment || frag is PianoFragment)
                 return Tab.CONTROLS;
@@ -474,7 +474,7 @@ namespace bellavel
                         frag = new CollectionsFragment();
                         break;
                     case Resource.Id.active_tab:
-                        if (Data.ActyvePatchStarted)
+                        if (Data.ActivePatchStarted)
                         {
                             Patch patch = (Patch)Data.ActivePatch;
                             // If the top screen already shows the started patch it is reused
@@ -494,15 +494,15 @@ namespace bellavel
                         if (console.Count > 0)
                         {
                             Bundle arguments = new Bundle();
-                            frag = new CosnoleFragment();
+                            frag = new ConsoleFragment();
                             // The tab console and the USB console filter by different stream-type
                             // sets.
-                            arguments.PutIntArray(CosnoleFragment.FilterParam, new int[] { (int)StreamType.STREAM_STDOUT, (int)StreamType.STREAM_STDERR });
+                            arguments.PutIntArray(ConsoleFragment.FilterParam, new int[] { (int)StreamType.STREAM_STDOUT, (int)StreamType.STREAM_STDERR });
                             frag.Arguments = arguments;
                         }
                         break;
                     case Resource.Id.action_tab:
-                        if (Data.ActyvePatchStarted)
+                        if (Data.ActivePatchStarted)
                         {
                             Patch patch = (Patch)Data.ActivePatch;
                             // The piano is shown alone only when the patch has a keyboard and no
@@ -523,14 +523,14 @@ namespace bellavel
             if (push)
                 PushFragment(frag, TabToTag(tab), transition);
             ChangeActiveTab(tabResource);
-            UpdateTabsFromFragmen(frag);
+            UpdateTabsFromFragment(frag);
         }
 
         private void GoToTab(Tab tab)
         {
             // The patch and controls tabs can only be entered while a patch is started, and the
             // console tab only once it has lines.
-            if (!Data.ActyvePatchStarted)
+            if (!Data.ActivePatchStarted)
             {
                 if (tab == Tab.ACTIVE || tab == Tab.CONTROLS)
                     return;
@@ -655,7 +655,7 @@ namespace bellavel
             RunOnUiThread(() =>
             {
                 action?.Invoke();
-                TabActiveIcon(Data.ActyvePatchStarted);
+                TabActiveIcon(Data.ActivePatchStarted);
             });
         }
 
@@ -733,10 +733,10 @@ namespace bellavel
             }
         }
 
-        public void ConnnectTo(PbBtDevice device)
+        public void ConnectTo(PbBtDevice device)
         {
             ShowSpinner();
-            ConnnectToAsync(device);
+            ConnectToAsync(device);
         }
 
         public void ShowCategory(Category category)
@@ -767,7 +767,7 @@ namespace bellavel
             fragment.Arguments = arguments;
             PushFragment(fragment, TabToTag(Tab.COLLECTIONS), FragmentTransit.None);
             transaction.Commit();
-            UpdateTabsFromFragmen(fragment);
+            UpdateTabsFromFragment(fragment);
         }
 
         public void ShowPatch(JToken patch)
@@ -829,7 +829,7 @@ namespace bellavel
             return tcs.Task;
         }
 
-        public async void ImportFormUsb()
+        public async void ImportFromUsb()
         {
             CooldownInput();
             if (await AskForConfirmation(GetString(Resource.String.usb_import_title), GetString(Resource.String.usb_import_message)))
@@ -842,7 +842,7 @@ namespace bellavel
             }
         }
 
-        public async void ConnnectToAsync(PbBtDevice device)
+        public async void ConnectToAsync(PbBtDevice device)
         {
             Tuple<IPbBtConnection, BtFailureReason> task = await bluetooth.connectAsync(device.Address, "d037930c-e691-4e9c-b51b-2e71d016d812");
             if (task == null || task.Item1 == null)
@@ -1069,7 +1069,7 @@ namespace bellavel
                             OnBack();
                         }
                     }
-                    ActyvePatchChanged?.Invoke(Data.ActivePatch);
+                    ActivePatchChanged?.Invoke(Data.ActivePatch);
                     if (Data.ActivePatch != null)
                     {
                         // A newly loaded patch opens its controls when it has any, otherwise its
@@ -1112,7 +1112,7 @@ namespace bellavel
         /// Runs now when in the foreground; otherwise waits for OnResume so fragment transactions
         /// are not committed while paused.
         /// </summary>
-        void RunOnlyActyve(Action action)
+        void RunOnlyActive(Action action)
         {
             if (queue != null)
             {
@@ -1128,7 +1128,7 @@ namespace bellavel
             currentTab = Tab.UNKNOWN;
             // Returning to the start screen is deferred while paused, because the fragment changes
             // can only happen in the foreground.
-            RunOnlyActyve(() => RunOnUiThread(()=> StartScreen()));
+            RunOnlyActive(() => RunOnUiThread(()=> StartScreen()));
         }
 
         private async void Bellavel_Connected(object sender, ConnectedArgs e)
@@ -1144,14 +1144,14 @@ namespace bellavel
             }
         }
 
-        public bool ActyvePatchOpen(ActiveFragment fragment)
+        public bool ActivePatchOpen(ActiveFragment fragment)
         {
             int i = fragment.PatchUID;
             // UID 0 means no patch, so it never counts as open even if the active UID is also 0.
-            return (i == Data.ActyvePatchUID) && (i != 0);
+            return (i == Data.ActivePatchUID) && (i != 0);
         }
 
-        private void UpdateTabsFromFragmen(Fragment fragment)
+        private void UpdateTabsFromFragment(Fragment fragment)
         {
             if (fragment == null)
                 return;
@@ -1161,12 +1161,12 @@ namespace bellavel
                 HideTabs();
             }
             else if (fragment is ActiveFragment) {
-                if (ActyvePatchOpen((ActiveFragment)fragment))
+                if (ActivePatchOpen((ActiveFragment)fragment))
                     ChangeActiveTab(Resource.Id.active_tab);
                 else
                     ChangeActiveTab(Resource.Id.collections_tab);
             }
-            else if (fragment is CosnoleFragment)
+            else if (fragment is ConsoleFragment)
                 ChangeActiveTab(Resource.Id.console_tab);
             else if (fragment is ConnectedFragment) {
                 ChangeActiveTab(Resource.Id.home_tab);
@@ -1227,7 +1227,7 @@ namespace bellavel
                     if (FragmentManager.BackStackEntryCount > 1)
                     {
                         base.OnBackPressed();
-                        UpdateTabsFromFragmen(TopFragment());
+                        UpdateTabsFromFragment(TopFragment());
                     }
                     else
                     {
@@ -1239,7 +1239,7 @@ namespace bellavel
 
                 if (ShouldSkipFragment(TopFragment(), current))
                     continue;
-                if (!Data.ActyvePatchStarted && !IsFragmentUsableWithoutActivePatch(TopFragment()))
+                if (!Data.ActivePatchStarted && !IsFragmentUsableWithoutActivePatch(TopFragment()))
                     continue;
                 break;
             }
@@ -1285,8 +1285,8 @@ namespace bellavel
             // Tabs stay hidden during a USB import so the user stays on its output.
             HideTabs();
             Bundle arguments = new Bundle();
-            CosnoleUsbFragment frag = new CosnoleUsbFragment();
-            arguments.PutIntArray(CosnoleFragment.FilterParam, new int[] { (int)StreamType.STREAM_SYS_STDOUT, (int)StreamType.STREAM_SYS_STDERR });
+            ConsoleUsbFragment frag = new ConsoleUsbFragment();
+            arguments.PutIntArray(ConsoleFragment.FilterParam, new int[] { (int)StreamType.STREAM_SYS_STDOUT, (int)StreamType.STREAM_SYS_STDERR });
             frag.Arguments = arguments;
             PushFragment(frag, null, FragmentTransit.FragmentFade);
         }
@@ -1395,13 +1395,13 @@ namespace bellavel
             ShowSpinner();
             // The started flag is set before the device answers, so tab rules see a running patch
             // at once.
-            Data.ActyvePatchStarted = true;
+            Data.ActivePatchStarted = true;
             int res = await bellavel.startItemAsync(categoryId, patchId);
             // A non-zero result is a failure code that is shown to the user inside the message.
             if (res != 0)
             {
                 // Nothing new started: the flag follows the patch that is still active, if any.
-                Data.ActyvePatchStarted = Data.ActivePatch != null;
+                Data.ActivePatchStarted = Data.ActivePatch != null;
                 HideSpinner();
                 string errorMessage = string.Format(GetString(Resource.String.failed_start_item), res);
                 Android.Support.Design.Widget.Snackbar snackbar = Android.Support.Design.Widget.Snackbar.Make(FindViewById(Android.Resource.Id.Content), errorMessage, (int)Android.Support.Design.Widget.Snackbar.LengthShort);

@@ -54,14 +54,14 @@ namespace bellavel
 		        blur.Visibility = ViewStates.Visible;
 		    }
 		}
-        public static void Map(MainActivity activity, View view, Patch pathch)
+        public static void Map(MainActivity activity, View view, Patch patch)
         {
             var client = activity.BellaVel();
-            var image = pathch.Image;
-            var imageStamp = pathch.ImageStamp;
-            var patchName = pathch.Name;
-            var patchAuthor = pathch.Author;
-            var patchDescription = pathch.Description;
+            var image = patch.Image;
+            var imageStamp = patch.ImageStamp;
+            var patchName = patch.Name;
+            var patchAuthor = patch.Author;
+            var patchDescription = patch.Description;
             
             var placeholder = view.FindViewById<View>(Resource.Id.patch_image_placeholder);
             
@@ -145,9 +145,9 @@ namespace bellavel
             }
 
             var tags = view.FindViewById<TextView>(Resource.Id.patchTags);
-            var tagsArray = pathch.Tags;
+            var tagsArray = patch.Tags;
             if (tags != null) {
-                var category = pathch.CategoryName;
+                var category = patch.CategoryName;
                 if (tagsArray != null && tagsArray.Count > 0) {
                     tags.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;
                     var formatted = new SpannableStringBuilder();
@@ -170,7 +170,7 @@ namespace bellavel
                         formatted.SetSpan(new TextAppearanceSpan(view.Context, Resource.Style.patch_tag), start, start + replacement.Length, SpanTypes.User);
                         var clickableSpan = new ActionClickableSpan();
                         clickableSpan.Click += v => {
-                            var found_category = activity.Data.CategoryById(pathch.CategoryId);
+                            var found_category = activity.Data.CategoryById(patch.CategoryId);
                             if (found_category.Valid) {
                                 activity.SearchInCategory(found_category.Id, found_category.Name, tag);
                             }

@@ -184,7 +184,7 @@ namespace bellavel
                     {
                         if (PianoModel.WhiteNote(i))
                         {
-                            View view = GetBigButonView(PianoModel.NoteToName(i),i, inflater, null, (Android.Views.ViewGroup)null);
+                            View view = GetBigButtonView(PianoModel.NoteToName(i),i, inflater, null, (Android.Views.ViewGroup)null);
 
                             if (view != null)
                             {
@@ -204,7 +204,7 @@ namespace bellavel
 
                             // Each white key is paired with the note one lower, placed at the same
                             // y and added after it so it draws on top.
-                            view = GetSmallButonView(PianoModel.NoteToName(i - 1), i - 1, inflater, null, (Android.Views.ViewGroup)null);
+                            view = GetSmallButtonView(PianoModel.NoteToName(i - 1), i - 1, inflater, null, (Android.Views.ViewGroup)null);
 
                             if (view != null)
                             {
@@ -223,7 +223,7 @@ namespace bellavel
                         }
                         else
                         {
-                            View view = GetSmallButonView(PianoModel.NoteToName(i), i, inflater, null, (Android.Views.ViewGroup)null);
+                            View view = GetSmallButtonView(PianoModel.NoteToName(i), i, inflater, null, (Android.Views.ViewGroup)null);
 
                             if (view != null)
                             {
@@ -260,7 +260,7 @@ namespace bellavel
             knob.Selected = false;
         }
 
-        private View GetBigButonView(string name, int note, LayoutInflater inflater, View convertView, ViewGroup parent)
+        private View GetBigButtonView(string name, int note, LayoutInflater inflater, View convertView, ViewGroup parent)
         {
             View view = convertView == null ? inflater.Inflate(Resource.Layout.PianoBigKeyView, parent, false) : convertView;
      
@@ -269,10 +269,10 @@ namespace bellavel
             // ones, and the listener tests small keys first.
             view.Tag = new PianoButton(note, false, pianoModel.isNoteOn(note));
 
-            return GetButonView(view, name, note, inflater, convertView, parent);
+            return GetButtonView(view, name, note, inflater, convertView, parent);
         }
 
-        private View GetSmallButonView(string name, int note, LayoutInflater inflater, View convertView, ViewGroup parent)
+        private View GetSmallButtonView(string name, int note, LayoutInflater inflater, View convertView, ViewGroup parent)
         {
             View view = convertView == null ? inflater.Inflate(Resource.Layout.PianoSmallKeyView, parent, false) : convertView;
 
@@ -285,10 +285,10 @@ namespace bellavel
 
             view.Tag = new PianoButton(note, true, pianoModel.isNoteOn(note));
 
-            return GetButonView(view, name, note, inflater, convertView, parent);
+            return GetButtonView(view, name, note, inflater, convertView, parent);
         }
 
-        private View GetButonView(View view, string name, int note, LayoutInflater inflater, View convertView, ViewGroup parent)
+        private View GetButtonView(View view, string name, int note, LayoutInflater inflater, View convertView, ViewGroup parent)
         {
             View layout = view.FindViewById<View>(Resource.Id.layout);
 
@@ -526,9 +526,9 @@ namespace bellavel
             return true;
         }
 
-        bool Inside(View child, float x, float y, float increseX)
+        bool Inside(View child, float x, float y, float increaseX)
         {
-            return (child.Left - increseX) < x && (child.Right + increseX) > x && child.Top < y && child.Bottom > y;
+            return (child.Left - increaseX) < x && (child.Right + increaseX) > x && child.Top < y && child.Bottom > y;
         }
     }
 

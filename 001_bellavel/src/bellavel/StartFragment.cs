@@ -36,7 +36,7 @@ namespace bellavel
 			view.FindViewById<Button>(Resource.Id.scan).Click += (a, b) => (Activity as MainActivity)?.ScanConnections();
 			// The connect handler captures the device read at inflate time, so a later change to
 			// the recent device does not affect this button.
-			view.FindViewById<Button>(Resource.Id.connect).Click += (a, b) => (Activity as MainActivity)?.ConnnectTo(device);
+			view.FindViewById<Button>(Resource.Id.connect).Click += (a, b) => (Activity as MainActivity)?.ConnectTo(device);
 			InitHelpButton(view);
 			(Activity as MainActivity)?.HideSpinner();
 

@@ -494,9 +494,9 @@ namespace nornevel.Droid
 
                 // The data is copied into a managed array for the same reason as the value
                 // callbacks.
-                byte[] ddata = new byte[length];
-                Marshal.Copy(data, ddata, 0, length);
-                StdStreamDataReceived?.Invoke(this, new StdStreamDataArgs(type, ddata));
+                byte[] bytes = new byte[length];
+                Marshal.Copy(data, bytes, 0, length);
+                StdStreamDataReceived?.Invoke(this, new StdStreamDataArgs(type, bytes));
             });
 
             onStringValueRequestedHandler = new PinnedHandler<OnStringValueRequested>(StringValueRequestedHandler);

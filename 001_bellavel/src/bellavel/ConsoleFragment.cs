@@ -14,20 +14,20 @@ namespace bellavel
     /// Follows the running patch's output, showing only the stream types in the filter, and stays
     /// pinned to the bottom until the user scrolls away.
     /// </summary>
-    public class CosnoleFragment : BaseFragment, AbsListView.IOnScrollListener
+    public class ConsoleFragment : BaseFragment, AbsListView.IOnScrollListener
     {
         public static string FilterParam = "FilterParam";
 
         ConsolesAdapter adapter = null;
 
         /// <summary>
-        /// snapedToBottom: follow new output. snaping: a delayed snap is already queued, so bursts
+        /// snappedToBottom: follow new output. snapping: a delayed snap is already queued, so bursts
         /// of lines cause one scroll.
         /// </summary>
-        bool snapedToBottom = true;
-        bool snaping = false;
+        bool snappedToBottom = true;
+        bool snapping = false;
 
-        Handler snapingHandler = new Handler();
+        Handler snappingHandler = new Handler();
         ListView console = null;
         Action snapToBottomAction;
 
@@ -65,8 +65,8 @@ namespace bellavel
 
             // Drops a queued snap so it cannot run against a paused view; the next output queues a
             // new one.
-            snapingHandler.RemoveCallbacks(snapToBottomAction);
-            snaping = false;
+            snappingHandler.RemoveCallbacks(snapToBottomAction);
+            snapping = false;
 
             Activity activity = Activity;
             MainActivity mainActivity = (MainActivity)activity;
@@ -104,7 +104,7 @@ namespace bellavel
 
             snapToBottomAction = () =>
             {
-                snaping = false;
+                snapping = false;
                 SnapToBottom(console);
             };
 
@@ -140,11 +140,11 @@ namespace bellavel
             Activity?.RunOnUiThread(() =>
             {
                 adapter.SetList(lines, filter);
-                if (snapedToBottom && !snaping)
+                if (snappedToBottom && !snapping)
                 {
-                    snaping = true;
+                    snapping = true;
                     // Snapping waits 200 ms so several quick updates share one scroll to the end.
-                    snapingHandler.PostDelayed(snapToBottomAction, 200);
+                    snappingHandler.PostDelayed(snapToBottomAction, 200);
                 }
             });
         }
@@ -176,20 +176,20 @@ namespace bellavel
                     {
                         bool lastVisible = view.LastVisiblePosition >= (view.Adapter.Count - 1);
 
-                        if (snapedToBottom)
+                        if (snappedToBottom)
                         {
                             if (!lastVisible)
                             {
-                                snapedToBottom = false;
-                                snaping = false;
+                                snappedToBottom = false;
+                                snapping = false;
                             }
                         }
                         else
                         {
                             if (lastVisible)
                             {
-                                snapedToBottom = true;
-                                snaping = false;
+                                snappedToBottom = true;
+                                snapping = false;
                                 SnapToBottom(view);
                             }
                         }
@@ -200,7 +200,7 @@ namespace bellavel
                 case ScrollState.Fling:
                     scrolling = true;
                     // Any user drag or fling pauses following until the scroll settles.
-                    snapedToBottom = false;
+                    snappedToBottom = false;
                     break;
             }
         }

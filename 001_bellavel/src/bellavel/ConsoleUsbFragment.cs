@@ -8,7 +8,7 @@ namespace bellavel
     /// The console of a USB import (MainActivity.ShowUsbConsole passes the system stream filter).
     /// Tabs stay hidden so the user stays on the import's output, and the title names the import.
     /// </summary>
-    public class CosnoleUsbFragment : CosnoleFragment
+    public class ConsoleUsbFragment : ConsoleFragment
     {
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
