@@ -107,8 +107,8 @@ namespace bellavel
                 _pager_pages.Visibility = ViewStates.Visible;
                 _pager_pages.Text = string.Format("{0}/{1}", index + 1, count);
             }
-            var _loca = (MainActivity)Activity;
-            row.FindViewById<Button>(Resource.Id.knob_piano).Visibility = _loca.HasPiano() ? ViewStates.Visible : ViewStates.Gone;
+            var _main = (MainActivity)Activity;
+            row.FindViewById<Button>(Resource.Id.knob_piano).Visibility = _main.HasPiano() ? ViewStates.Visible : ViewStates.Gone;
 
             // Handlers are added with +=, so a reused convertView would collect one more handler
             // on every call; ShowPage always passes null.
@@ -462,7 +462,7 @@ namespace bellavel
         void SetGeneralViews(Parameter parameter, View view)
         {
             m_paramViews[parameter.id] = view;
-            var _lay1 = view.FindViewById<View>(Resource.Id.knob_mapping_layout);
+            var _mappingLayout = view.FindViewById<View>(Resource.Id.knob_mapping_layout);
             if (mappingMode)
             {
                 if (racksModel.ParameterMappingId == parameter.id)
@@ -519,7 +519,7 @@ namespace bellavel
                 // Tapping a control that is already selected deselects it and sets the mapping id
                 // to 0. Tapping any other control selects it and asks the device to start mapping
                 // for it.
-                _lay1.Touch += (object sender, View.TouchEventArgs e) =>
+                _mappingLayout.Touch += (object sender, View.TouchEventArgs e) =>
                 {
                     if (e.Event.Action == MotionEventActions.Up)
                     {

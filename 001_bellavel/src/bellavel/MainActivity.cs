@@ -844,14 +844,14 @@ namespace bellavel
 
         public async void ConnectToAsync(PbBtDevice device)
         {
-            Tuple<IPbBtConnection, BtFailureReason> task = await bluetooth.connectAsync(device.Address, "d037930c-e691-4e9c-b51b-2e71d016d812");
-            if (task == null || task.Item1 == null)
+            Tuple<IPbBtConnection, BtFailureReason> result = await bluetooth.connectAsync(device.Address, "d037930c-e691-4e9c-b51b-2e71d016d812");
+            if (result == null || result.Item1 == null)
             {
-                ShowError(task.Item2);
+                ShowError(result.Item2);
                 HideSpinner();
                 return;
             }
-            nornevel.IPbBtConnection conn = task.Item1;
+            nornevel.IPbBtConnection conn = result.Item1;
 
 
             if (conn != null)
@@ -875,20 +875,19 @@ namespace bellavel
                 bellavel.ControlObjectChanged += Bellavel_ControlObjectChanged;
                 bellavel.ControlValueChanged += Bellavel_ControlValueChanged;
 
-                PbResult connectTask = await bellavel.connectAsync(conn);
+                PbResult connectResult = await bellavel.connectAsync(conn);
 
-                if (connectTask == PbResult.SUCCESS)
+                if (connectResult == PbResult.SUCCESS)
                 {
                     ActivityManager ac = this.GetSystemService(Context.ActivityService) as ActivityManager;
                     ActivityManager.MemoryInfo outInfo = new ActivityManager.MemoryInfo();
                     ac.GetMemoryInfo(outInfo);
-                    long lalala = outInfo.TotalMem;
 
                     // The image memory cache is a seventh of total device RAM. For example, 2 GiB
                     // total gives about 292 MiB. Images are fetched over the Bluetooth client, not
                     // the network.
                     picasso = new Picasso.Builder(this).IndicatorsEnabled(true).LoggingEnabled(true)
-                        .MemoryCache(new LruCache((int)(lalala / 7)))
+                        .MemoryCache(new LruCache((int)(outInfo.TotalMem / 7)))
                         .Downloader(new BluetoothDownloader(this, bellavel)).Listener(this).Build();
                     deviceConnectedTo = device;
                     HideSpinner();
@@ -907,7 +906,7 @@ namespace bellavel
                 }
                 // This is called on success too: with SUCCESS it only dismisses any earlier error
                 // snackbar.
-                ShowError(connectTask);
+                ShowError(connectResult);
             }
         }
 

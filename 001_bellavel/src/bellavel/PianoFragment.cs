@@ -54,20 +54,20 @@ namespace bellavel
            
             view.FindViewById<TextView>(Resource.Id.title_text).Text = string.Format("{0}", pianoModel.Octave());
 
-            Button temp = view.FindViewById<Button>(Resource.Id.leftButton);
-            temp.SetText(Resource.String.main_edit);
+            Button editButton = view.FindViewById<Button>(Resource.Id.leftButton);
+            editButton.SetText(Resource.String.main_edit);
             MainActivity activity = (MainActivity)Activity;
 
             if (activity.HasControls() )
             {
-                temp.Visibility = ViewStates.Visible;
+                editButton.Visibility = ViewStates.Visible;
             }
             else
             {
-                temp.Visibility = ViewStates.Gone;
+                editButton.Visibility = ViewStates.Gone;
             }
 
-            temp.Click += (a, b) =>
+            editButton.Click += (a, b) =>
             {
                 activity?.ShowControls();
             };
@@ -317,27 +317,26 @@ namespace bellavel
             pianoModel = activity.pianoModel;
 
             View view = inflater.Inflate(Resource.Layout.PianoPager, container, false);
-            ViewGroup m_parent = view.FindViewById<ViewGroup>(Resource.Id.keyboard);
+            ViewGroup keyboard = view.FindViewById<ViewGroup>(Resource.Id.keyboard);
 
           
             DisplayMetrics dm = Resources.DisplayMetrics;
-            // Width and height are swapped on purpose-free names; only the larger of the two is
-            // used, so orientation does not matter.
-            int height = dm.WidthPixels;
-            int width = dm.HeightPixels;
+            // Only the larger of width and height is used, so orientation does not matter.
+            int width = dm.WidthPixels;
+            int height = dm.HeightPixels;
             int count = height > width ? height : width;
 
-            int debug0 = Resources.GetDimensionPixelSize(Resource.Dimension.raster16bt);
-            int debug1 = Resources.GetDimensionPixelSize(Resource.Dimension.buttonBigHeight);
-            int debug2 = Resources.GetDimensionPixelSize(Resource.Dimension.global_margin) * 2;
+            int raster = Resources.GetDimensionPixelSize(Resource.Dimension.raster16bt);
+            int bigKeyHeight = Resources.GetDimensionPixelSize(Resource.Dimension.buttonBigHeight);
+            int margins = Resources.GetDimensionPixelSize(Resource.Dimension.global_margin) * 2;
                 
-            int spacing = debug1 + debug0;
+            int spacing = bigKeyHeight + raster;
 
-            m_parent.SetOnTouchListener(new GroupListener(m_parent, pianoModel.states, activity, debug0));
+            keyboard.SetOnTouchListener(new GroupListener(keyboard, pianoModel.states, activity, raster));
 
-            count -= debug0;
+            count -= raster;
             count -= spacing;
-            count -= debug2;
+            count -= margins;
 
             // How many keys fit along the longer screen side after removing margins and one extra
             // key slot; the result is stored but not read in this class.

@@ -55,12 +55,12 @@ namespace bellavel
 
 
         /// <summary>
-        /// Maps a position temp out of size onto the range, truncating; for example Min 0, Max 10,
-        /// temp 3, size 4 gives 7.
+        /// Maps a position out of size onto the range, truncating; for example Min 0, Max 10,
+        /// position 3, size 4 gives 7.
         /// </summary>
-        public int ProgressFromRange(int temp, int size)
+        public int ProgressFromRange(int position, int size)
         {
-            return (int)(Min + temp * 1.0f / size * Distance());
+            return (int)(Min + position * 1.0f / size * Distance());
 
         }
 

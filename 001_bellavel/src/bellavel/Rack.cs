@@ -164,14 +164,13 @@ namespace bellavel
             base.Update(token);
 
             Parameters.Clear();
-            var token2 = token["parameters"];
-            if (token2 is JArray paramList)
+            if (token["parameters"] is JArray paramList)
             {
-                foreach (JToken token3 in paramList)
+                foreach (JToken paramName in paramList)
                 {
-                    if (namesToParams.ContainsKey($"{token3}"))
+                    if (namesToParams.ContainsKey($"{paramName}"))
                     {
-                        Parameters.Add(namesToParams[$"{token3}"]);
+                        Parameters.Add(namesToParams[$"{paramName}"]);
                     }
                 }
             }
@@ -289,10 +288,9 @@ namespace bellavel
             this.namesToParams.Clear();
             this.Parameters.Clear();
 
-            var token2 = token["parameters"];
-            if (token2 is JArray array)
+            if (token["parameters"] is JArray paramList)
             {
-                foreach (JToken current in array)
+                foreach (JToken current in paramList)
                 {
                     int id = current.Value<int>("id");
                     UpdateParameter(current, rack, id);
@@ -302,10 +300,9 @@ namespace bellavel
             // Built up again from scratch so that pages missing from this update drop out when it
             // is swapped in.
             idToPageNew = new Dictionary<int, Page>();
-            var token3 = token["pages"];
-            if (token3 is JArray array2)
+            if (token["pages"] is JArray pageList)
             {
-                foreach (JToken current in array2)
+                foreach (JToken current in pageList)
                 {
                     UpdatePageInternal(current, current.Value<int>("id"), paramsCountInPage);
                 }
@@ -328,10 +325,9 @@ namespace bellavel
             // from the token disappear.
             this.idToModule.Clear();
 
-            var token2 = token["modules"];
-            if (token2 is JArray array)
+            if (token["modules"] is JArray moduleList)
             {
-                foreach (JToken current in array)
+                foreach (JToken current in moduleList)
                 {
                     if (current != null)
                     {
@@ -438,12 +434,12 @@ namespace bellavel
 
         public int CountPages()
         {
-            int this_result = 0;
+            int count = 0;
             foreach (Module module in this.list)
             {
-                this_result += module.Pages.Count;
+                count += module.Pages.Count;
             }
-            return this_result;
+            return count;
         }
 
         /// <summary>

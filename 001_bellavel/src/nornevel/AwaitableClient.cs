@@ -284,11 +284,11 @@ namespace nornevel {
 		public async Task<PbResult> connectAsync(IPbBtConnection connection) {
 			PbLog.debug($"CQ::connectAsync() called");
 			// Task.Run keeps the connect call and its lock off the caller's thread.
-			EventArgs tmp = await Task.Run(async () => await connectAsyncGeneric(connection));
+			EventArgs response = await Task.Run(async () => await connectAsyncGeneric(connection));
 			PbLog.debug($"CQ::connectAsync() done");
 			PbResult result = PbResult.ERR_UNKNOWN;
-			if (tmp is GenericResponseArgs) {
-				Utils.toResult(out result, (tmp as GenericResponseArgs).Result);
+			if (response is GenericResponseArgs) {
+				Utils.toResult(out result, (response as GenericResponseArgs).Result);
 			}
 			// The connection is closed on any result other than OK, including the timeout and a
 			// response of the wrong kind.
@@ -301,47 +301,47 @@ namespace nornevel {
 		public async Task<string> getCategoriesAsync() {
 			PbLog.debug($"CQ::getCategoriesAsync() called");
 			// A failed request yields an empty JSON array rather than null.
-			var tmp = await getValueExAsync(ValueId.VALUE_CATEGORIES,new Value());
-			if(tmp == null) {
+			var data = await getValueExAsync(ValueId.VALUE_CATEGORIES,new Value());
+			if(data == null) {
 				return "[]";
 			}
-			return Encoding.UTF8.GetString(tmp, 0, tmp.Length);
+			return Encoding.UTF8.GetString(data, 0, data.Length);
 		}
 
 		public async Task<string> getItemsAsync(int categoryId) {
 			PbLog.debug($"CQ::getItemsAsync({categoryId}) called");
-			var tmp = await getValueExAsync(ValueId.VALUE_ITEMS, new IntegerValue(categoryId));
-			if (tmp == null) {
+			var data = await getValueExAsync(ValueId.VALUE_ITEMS, new IntegerValue(categoryId));
+			if (data == null) {
 				return "[]";
 			}
-			return Encoding.UTF8.GetString(tmp, 0, tmp.Length);
+			return Encoding.UTF8.GetString(data, 0, data.Length);
 		}
 
 		public async Task<string> getItemDetailsAsync(int categoryId, int patchId) {
 			PbLog.debug($"CQ::getItemDetails() called");
 			// The category is set first; the item lookup only runs if the device accepts it.
-			EventArgs tmp = await setValueAsync((int)ValueId.VALUE_CURRENT_CATEGORY, 0, new IntegerValue(categoryId));
+			EventArgs response = await setValueAsync((int)ValueId.VALUE_CURRENT_CATEGORY, 0, new IntegerValue(categoryId));
 			int result = -1;
-			if (tmp is GenericResponseArgs) {
-				result = (tmp as GenericResponseArgs).Result;
+			if (response is GenericResponseArgs) {
+				result = (response as GenericResponseArgs).Result;
 			}
 			if (result != (int)PbResult.SUCCESS) {
 				return null;
 			}
-			var tmp2 = await getValueExAsync(ValueId.VALUE_ITEM, new IntegerValue(patchId));
-			if (tmp2 == null) {
+			var data = await getValueExAsync(ValueId.VALUE_ITEM, new IntegerValue(patchId));
+			if (data == null) {
 				return null;
 			}
-			return Encoding.UTF8.GetString(tmp2, 0, tmp2.Length);
+			return Encoding.UTF8.GetString(data, 0, data.Length);
 		}
 
 		public async Task<string> getActiveItem() {
 			PbLog.debug($"CQ::getActiveItem() called");
-			var tmp = await getValueExAsync(ValueId.VALUE_ACTIVE_ITEM, new Value());
-			if (tmp == null) {
+			var data = await getValueExAsync(ValueId.VALUE_ACTIVE_ITEM, new Value());
+			if (data == null) {
 				return null;
 			}
-			return Encoding.UTF8.GetString(tmp, 0, tmp.Length);
+			return Encoding.UTF8.GetString(data, 0, data.Length);
 		}
 
 		/// <summary>
@@ -359,10 +359,10 @@ namespace nornevel {
 					taskCompletionSource.SetResult(new GenericResponseArgs(0, -1));
 				}
 			}
-			var tmp = await taskCompletionSource.Task;
+			var response = await taskCompletionSource.Task;
 			int size = 0;
-			if(tmp is FileInformationResponseArgs) {
-				var fileResponse = (FileInformationResponseArgs)tmp;
+			if(response is FileInformationResponseArgs) {
+				var fileResponse = (FileInformationResponseArgs)response;
 				// A file larger than maxAcceptedSize, or a failed information request, leaves size
 				// at 0, so no download is started and the method returns null.
 				if(maxAcceptedSize >= fileResponse.Size) {
@@ -392,9 +392,9 @@ namespace nornevel {
 				}
 			}
 
-			EventArgs tmp1 = await taskCompletionSource.Task;
-			if(tmp1 is GenericResponseArgs) {
-				var fileStart = (tmp1 as GenericResponseArgs);
+			EventArgs startResponse = await taskCompletionSource.Task;
+			if(startResponse is GenericResponseArgs) {
+				var fileStart = (startResponse as GenericResponseArgs);
 				// The start response must be OK and belong to this download before the streamed
 				// data is awaited.
 				if(fileStart.Result != (int)PbResult.SUCCESS || fileStart.SeqId != startSeqId) {
