@@ -135,10 +135,10 @@ namespace bellavel
             {
                 Data data = activity.Data;
 
-                patch = (Patch)data.PatchTokenByUID(patchId);
+                patch = data.PatchTokenByUID(patchId);
 
-                Patch activePatch = (Patch)data.ActivePatch;
-                Patch lastOpenedPatch = (Patch)data.LastPatchOpened;
+                Patch activePatch = data.ActivePatch;
+                Patch lastOpenedPatch = data.LastPatchOpened;
                 if (activePatch.Valid && (activePatch.UID == patchId || patchId == 0))
                 {
                     patch = activePatch;
@@ -169,7 +169,7 @@ namespace bellavel
             SetTitle(view, patch.Name, patch);
 
             View content = view.FindViewById<View>(Resource.Id.content);
-            PatchMapper.Map((MainActivity)Activity, content, patch);
+            PatchMapper.Map(activity, content, patch);
 
             activity?.HideSpinner();
 

@@ -82,7 +82,7 @@ namespace bellavel
             View view = convertView ?? inflater.Inflate(Resource.Layout.item_categories, parent, false);
 
             TextView itemNameView = view.FindViewById<TextView>(Resource.Id.title);
-            Category category = (Category)categories[position];
+            Category category = categories[position];
             itemNameView.Text = category.Name;
             TextView itemDescriptionView = view.FindViewById<TextView>(Resource.Id.description);
             String text = GetCountText(parent.Context, category);

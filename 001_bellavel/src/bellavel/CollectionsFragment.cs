@@ -26,8 +26,7 @@ namespace bellavel
         {
             base.OnPause();
 
-            Activity activity = Activity;
-            MainActivity mainActivity = (MainActivity)activity;
+            MainActivity mainActivity = (MainActivity)Activity;
             if (mainActivity != null)
             {
                 mainActivity.Data.CategoriesChanged -= CategoriesChanged;
@@ -38,8 +37,7 @@ namespace bellavel
         {
             base.OnResume();
 
-            Activity activity = Activity;
-            MainActivity mainActivity = (MainActivity)activity;
+            MainActivity mainActivity = (MainActivity)Activity;
 
             if (mainActivity != null)
             {
@@ -90,7 +88,7 @@ namespace bellavel
 
         void ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            Category category = (Category)adapter.GetCategory((int)e.Id);
+            Category category = adapter.GetCategory((int)e.Id);
             MainActivity activity = (MainActivity)Activity;
             activity?.ShowCategory(category);
         }

@@ -68,8 +68,7 @@ namespace bellavel
             snappingHandler.RemoveCallbacks(snapToBottomAction);
             snapping = false;
 
-            Activity activity = Activity;
-            MainActivity mainActivity = (MainActivity)activity;
+            MainActivity mainActivity = (MainActivity)Activity;
 
             if (mainActivity != null)
             {
@@ -109,7 +108,7 @@ namespace bellavel
             };
 
             TextView tabTitle = view.FindViewById<TextView>(Resource.Id.title);
-            Patch patch = (Patch)activity.Data.ActivePatch;
+            Patch patch = activity.Data.ActivePatch;
             if (patch.Valid)
             {
                 tabTitle.SetText(patch.Name, TextView.BufferType.Normal);

@@ -102,7 +102,7 @@ namespace bellavel
         {
             if (Data.ActivePatch != null)
             {
-                Patch patch = (Patch)Data.ActivePatch;
+                Patch patch = Data.ActivePatch;
                 return patch.UsesParamControlsHint || patch.UsesMidiKeyboard;
             }
             return false;
@@ -211,14 +211,12 @@ namespace bellavel
         {
             // Marking the exception handled keeps the process alive; it is only logged.
             e.Handled = true;
-            Exception exc = e.Exception;
-            Android.Util.Log.Debug("Opa", exc.StackTrace);
+            Android.Util.Log.Debug("Opa", e.Exception.StackTrace);
         }
 
         private static void HandleExceptions(object sender, System.UnhandledExceptionEventArgs e)
         {
-            Exception exc = (Exception)e.ExceptionObject;
-            Android.Util.Log.Debug("Opa", exc.StackTrace);
+            Android.Util.Log.Debug("Opa", ((Exception)e.ExceptionObject).StackTrace);
         }
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -404,7 +402,7 @@ namespace bellavel
             View view = viewGroup.FindViewById<View>(id);
             view.FindViewById<TextView>(Resource.Id.title).SetText(titleId);
             view.FindViewById<ImageView>(Resource.Id.image).SetImageResource(iconId);
-            view.Click += (object a, EventArgs b) => { ClickTab(id, (View)view); };
+            view.Click += (object a, EventArgs b) => { ClickTab(id, view); };
             return view;
         }
 
@@ -476,7 +474,7 @@ namespace bellavel
                     case Resource.Id.active_tab:
                         if (Data.ActivePatchStarted)
                         {
-                            Patch patch = (Patch)Data.ActivePatch;
+                            Patch patch = Data.ActivePatch;
                             // If the top screen already shows the started patch it is reused
                             // without pushing, which avoids a duplicate entry.
                             if (TopFragment() is ActiveFragment && ((ActiveFragment)TopFragment()).PatchUID == patch.UID)
@@ -504,7 +502,7 @@ namespace bellavel
                     case Resource.Id.action_tab:
                         if (Data.ActivePatchStarted)
                         {
-                            Patch patch = (Patch)Data.ActivePatch;
+                            Patch patch = Data.ActivePatch;
                             // The piano is shown alone only when the patch has a keyboard and no
                             // parameter controls. Otherwise the knobs screen is used.
                             if (patch.UsesMidiKeyboard && !patch.UsesParamControlsHint)
@@ -774,8 +772,8 @@ namespace bellavel
         {
             ShowSpinner();
             Data.OpeningPatch(patch);
-            Patch patchObj = (Patch)Data.LastPatchOpened;
-            Patch activePatch = (Patch)Data.ActivePatch;
+            Patch patchObj = Data.LastPatchOpened;
+            Patch activePatch = Data.ActivePatch;
             // Opening the patch that is already active refreshes it and switches to its tab
             // instead of pushing a copy.
             if (patchObj.UID == activePatch.UID)
@@ -973,7 +971,7 @@ namespace bellavel
             }
             if (errorMessage != null)
             {
-                Android.Support.Design.Widget.Snackbar snackbar = Android.Support.Design.Widget.Snackbar.Make(FindViewById(Android.Resource.Id.Content), errorMessage, (int)Android.Support.Design.Widget.Snackbar.LengthIndefinite);
+                Android.Support.Design.Widget.Snackbar snackbar = Android.Support.Design.Widget.Snackbar.Make(FindViewById(Android.Resource.Id.Content), errorMessage, Android.Support.Design.Widget.Snackbar.LengthIndefinite);
                 // The empty action just gives the indefinite snackbar an OK button that closes it.
                 snackbar.SetAction(GetString(Android.Resource.String.Ok), (View v) => { });
                 snackbar.Show();
@@ -1003,7 +1001,7 @@ namespace bellavel
             }
             if (errorMessage != null)
             {
-                Android.Support.Design.Widget.Snackbar snackbar = Android.Support.Design.Widget.Snackbar.Make(FindViewById(Android.Resource.Id.Content), errorMessage, (int)Android.Support.Design.Widget.Snackbar.LengthIndefinite);
+                Android.Support.Design.Widget.Snackbar snackbar = Android.Support.Design.Widget.Snackbar.Make(FindViewById(Android.Resource.Id.Content), errorMessage, Android.Support.Design.Widget.Snackbar.LengthIndefinite);
                 snackbar.SetAction(GetString(Android.Resource.String.Ok), (View v) => { });
                 snackbar.Show();
                 m_lastSnackbar = snackbar;
@@ -1328,7 +1326,7 @@ namespace bellavel
                 return;
             }
 
-            Patch patch = (Patch)Data.ActivePatch;
+            Patch patch = Data.ActivePatch;
             // Same rule as the controls tab: the piano only when the patch has a keyboard and no
             // parameter controls.
             if (patch.UsesMidiKeyboard && !patch.UsesParamControlsHint)
@@ -1403,7 +1401,7 @@ namespace bellavel
                 Data.ActivePatchStarted = Data.ActivePatch != null;
                 HideSpinner();
                 string errorMessage = string.Format(GetString(Resource.String.failed_start_item), res);
-                Android.Support.Design.Widget.Snackbar snackbar = Android.Support.Design.Widget.Snackbar.Make(FindViewById(Android.Resource.Id.Content), errorMessage, (int)Android.Support.Design.Widget.Snackbar.LengthShort);
+                Android.Support.Design.Widget.Snackbar snackbar = Android.Support.Design.Widget.Snackbar.Make(FindViewById(Android.Resource.Id.Content), errorMessage, Android.Support.Design.Widget.Snackbar.LengthShort);
                 snackbar.SetAction(GetString(Android.Resource.String.Ok), (View v) => { });
                 snackbar.Show();
             }
@@ -1416,7 +1414,7 @@ namespace bellavel
 
         void Picasso.IListener.OnImageLoadFailed(Picasso p0, Android.Net.Uri p1, Java.Lang.Exception e)
         {
-            Android.Util.Log.Debug("Opa", (e as System.Exception).StackTrace);
+            Android.Util.Log.Debug("Opa", e.StackTrace);
         }
     }
 }

@@ -210,9 +210,7 @@ namespace bellavel
         
         public static void Map(MainActivity activity, View view, Newtonsoft.Json.Linq.JToken patchToken)
         {
-            activity.BellaVel();
-            var patch = (Patch)patchToken;
-            Map (activity, view, patch);
+            Map (activity, view, (Patch)patchToken);
         }
     }
     

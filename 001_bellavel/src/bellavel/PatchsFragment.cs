@@ -86,7 +86,7 @@ namespace bellavel
             list.SetHeaderDividersEnabled(false);
             list.SetOnTouchListener(this);
 
-            adapter = new PatchsOrderedByFirstLetterAdapter(inflater, (MainActivity)Activity);
+            adapter = new PatchsOrderedByFirstLetterAdapter(inflater, activity);
             list.Adapter = adapter;
 
             searchForPatches = (string newSearch) =>
@@ -98,7 +98,7 @@ namespace bellavel
                 Search(newSearch);
                 searchEditText.AddTextChangedListener(this);
             };
-            ((MainActivity)Activity).SearchForPatches += searchForPatches;
+            activity.SearchForPatches += searchForPatches;
 
             return view;
         }
@@ -154,7 +154,7 @@ namespace bellavel
                 JArray array = new JArray();
                 foreach (JToken obj in patches)
                 {
-                    Patch patch = (Patch)obj;
+                    Patch patch = obj;
                     if (patch.Contains(search))
                     {
                         array.Add(obj);
@@ -238,7 +238,7 @@ namespace bellavel
         /// </summary>
         public bool OnTouch(View v, MotionEvent e)
         {
-            EditText editText = (Android.Widget.EditText)View.FindViewById<EditText>(Resource.Id.searchText);
+            EditText editText = View.FindViewById<EditText>(Resource.Id.searchText);
             if (editText != null)
             {
                 if (editText.IsFocused)
@@ -256,8 +256,7 @@ namespace bellavel
         {
             base.OnPause();
 
-            Activity activity = Activity;
-            MainActivity mainActivity = (MainActivity)activity;
+            MainActivity mainActivity = (MainActivity)Activity;
 
             if (mainActivity != null)
             {
@@ -272,8 +271,7 @@ namespace bellavel
         {
             base.OnResume();
 
-            Activity activity = Activity;
-            MainActivity mainActivity = (MainActivity)activity;
+            MainActivity mainActivity = (MainActivity)Activity;
 
             // Found again, since OnPause clears it while the view stays.
             searchEditText = View?.FindViewById<EditText>(Resource.Id.searchText);

@@ -35,7 +35,7 @@ namespace bellavel
 
         public void SetTitle(View view, string posText, Patch patch)
         {
-            View titleView = (View)view.FindViewById<View>(Resource.Id.title);
+            View titleView = view.FindViewById<View>(Resource.Id.title);
             titleView.FindViewById<TextView>(Resource.Id.name).Text = posText;
 
             titleView.FindViewById(Resource.Id.title_right_second_button).Click += (a, b) =>
@@ -169,9 +169,9 @@ namespace bellavel
                 parent.RemoveAllViews();
                 parent.AddView(GetPagerView(inflater, null, parent, parent));
 
-                // Top key is the note just below Octave()*12, and 24 notes are walked downward;
-                // for example Octave() 5 gives notes 59 down to 36.
-                int top = (int)(pianoModel.OctaveIndex() * 12 - 1);
+                // Top key is the note just below OctaveIndex()*12, and 24 notes are walked downward;
+                // for example OctaveIndex() 5 gives notes 59 down to 36.
+                int top = pianoModel.OctaveIndex() * 12 - 1;
                 int bottom = top - 23;
 
                 int y = 0;
@@ -184,7 +184,7 @@ namespace bellavel
                     {
                         if (PianoModel.WhiteNote(i))
                         {
-                            View view = GetBigButtonView(PianoModel.NoteToName(i),i, inflater, null, (Android.Views.ViewGroup)null);
+                            View view = GetBigButtonView(PianoModel.NoteToName(i),i, inflater, null, null);
 
                             if (view != null)
                             {
@@ -204,7 +204,7 @@ namespace bellavel
 
                             // Each white key is paired with the note one lower, placed at the same
                             // y and added after it so it draws on top.
-                            view = GetSmallButtonView(PianoModel.NoteToName(i - 1), i - 1, inflater, null, (Android.Views.ViewGroup)null);
+                            view = GetSmallButtonView(PianoModel.NoteToName(i - 1), i - 1, inflater, null, null);
 
                             if (view != null)
                             {
@@ -223,7 +223,7 @@ namespace bellavel
                         }
                         else
                         {
-                            View view = GetSmallButtonView(PianoModel.NoteToName(i), i, inflater, null, (Android.Views.ViewGroup)null);
+                            View view = GetSmallButtonView(PianoModel.NoteToName(i), i, inflater, null, null);
 
                             if (view != null)
                             {
@@ -241,11 +241,9 @@ namespace bellavel
                 // OnCreateView, and uses the margin as its spacing.
                 parent.SetOnTouchListener(new GroupListener(parent, pianoModel.states, (MainActivity)Activity, Resources.GetDimensionPixelSize(Resource.Dimension.buttonMargin)));
 
-                int currentItem = index;
-
-                if (m_visibleButtons.ContainsKey(currentItem))
+                if (m_visibleButtons.ContainsKey(index))
                 {
-                    MarkForMapping(m_visibleButtons[currentItem]);
+                    MarkForMapping(m_visibleButtons[index]);
                 }
             });
         }
@@ -345,7 +343,7 @@ namespace bellavel
 
             if (activity != null)
             {
-                Patch patch = (Patch)activity.Data.ActivePatch;
+                Patch patch = activity.Data.ActivePatch;
                 if (patch.Valid == true)
                 {
                     SetTitle(view, patch.Name, patch);
@@ -359,8 +357,7 @@ namespace bellavel
 
         private int ConvertPixelsToDp(float pixelValue)
         {
-            int dp = (int)((pixelValue) / Resources.DisplayMetrics.Density);
-            return dp;
+            return (int)((pixelValue) / Resources.DisplayMetrics.Density);
         }
     }
     /// <summary>

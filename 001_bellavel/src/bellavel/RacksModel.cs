@@ -210,8 +210,7 @@ namespace bellavel
 
         private int ConvertPixelsToDp(float pixelValue)
         {
-            var dp = (int)((pixelValue) / this.activity.Resources.DisplayMetrics.Density);
-            return dp;
+            return (int)((pixelValue) / this.activity.Resources.DisplayMetrics.Density);
         }
 
         public int CurrentPageIndex()
@@ -304,8 +303,7 @@ namespace bellavel
             if (data != null)
             {
                 var responseString = Encoding.UTF8.GetString(data, 0, data.Length);
-                var token = JToken.Parse(responseString);
-                return token;
+                return JToken.Parse(responseString);
             }
             return null;
         }

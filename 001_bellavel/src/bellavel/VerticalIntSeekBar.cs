@@ -101,11 +101,11 @@ namespace bellavel
             var thumbSize = 0;
 
             // The thumb is a square of side Width, so it travels Height minus Width pixels.
-            int? thumbAmount = (int)((Height - (Width - thumbSize * 2) - (thumbSize * 2)) * visualProgress);
+            int thumbAmount = (int)((Height - (Width - thumbSize * 2) - (thumbSize * 2)) * visualProgress);
 
             item.SetState(GetDrawableState());
 
-            item.SetBounds(thumbSize, thumbSize - thumbSize + thumbAmount.Value, Width - thumbSize, (Width - thumbSize + thumbAmount.Value));
+            item.SetBounds(thumbSize, thumbSize - thumbSize + thumbAmount, Width - thumbSize, (Width - thumbSize + thumbAmount));
 
             item.Draw(canvas);
         }
@@ -137,7 +137,7 @@ namespace bellavel
                         visualProgress = (y / (Height - thumbLength));
                     }
 
-                    SetProgressNormalized((visualProgress), true);
+                    SetProgressNormalized(visualProgress, true);
                     OnSizeChanged(Width, Height, 0, 0);
 
 
@@ -147,7 +147,7 @@ namespace bellavel
                     userChanging = false;
                     // Releasing ends the drag and sets the value once more, so the thumb snaps to
                     // the model step.
-                    SetProgressNormalized((visualProgress), true);
+                    SetProgressNormalized(visualProgress, true);
                     this.Invalidate();
                     break;
                 default:

@@ -23,8 +23,8 @@ namespace bellavel
         Drawable item;
         public Action<float, bool> ProgressChangedF;
 
-        public float MinF { get { return min; } set { min = value; ; } }
-        public float MaxF { get { return max; } set { max = value; ; } }
+        public float MinF { get { return min; } set { min = value; } }
+        public float MaxF { get { return max; } set { max = value; } }
 
         public void SetProgressF(float value, bool send)
         {
@@ -92,11 +92,11 @@ namespace bellavel
 
             var thumbSize = 0;
 
-            int? thumbAmount = (int)((Height - (Width - thumbSize * 2) - (thumbSize * 2)) * ((float)Progress / (float)Max));
+            int thumbAmount = (int)((Height - (Width - thumbSize * 2) - (thumbSize * 2)) * ((float)Progress / Max));
 
             item.SetState(GetDrawableState());
 
-            item.SetBounds(thumbSize, thumbSize - thumbSize + thumbAmount.Value, Width - thumbSize, (Width - thumbSize + thumbAmount.Value));
+            item.SetBounds(thumbSize, thumbSize - thumbSize + thumbAmount, Width - thumbSize, (Width - thumbSize + thumbAmount));
 
             item.Draw(canvas);
         }
@@ -107,7 +107,7 @@ namespace bellavel
                 return false;
 
             // A drag that leaves the bar's span is dropped without changing the value.
-            if (e.Action == MotionEventActions.Move && (e.GetY() < 0 || (float)Height < e.GetY()))
+            if (e.Action == MotionEventActions.Move && (e.GetY() < 0 || Height < e.GetY()))
                 return false;
 
 
@@ -136,7 +136,7 @@ namespace bellavel
                     else
                     {
                         y -= thumbLength;
-                        Progress = (int)((float)Max * (y / (Height - thumbLength)));
+                        Progress = (int)(Max * (y / (Height - thumbLength)));
                         // v is 1 at the top of the travel and 0 at the bottom, matching the
                         // flipped integer Progress.
                         float v = 1.0f - y / (Height - thumbLength);
