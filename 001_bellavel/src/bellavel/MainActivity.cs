@@ -598,9 +598,9 @@ namespace bellavel
                 GoToTab(tab);
         }
 
-        public void ShowParams(JToken path)
+        public void ShowParams(JToken patch)
         {
-            new ParamsFragment(this, path).Show();
+            new ParamsFragment(this, patch).Show();
         }
 
         public void OnClick(View view)

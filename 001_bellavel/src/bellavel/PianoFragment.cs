@@ -388,21 +388,21 @@ namespace bellavel
             // this event.
             for (int i = 0; i < buttons.ChildCount; ++i)
             {
-                View a = buttons.GetChildAt(i);
+                View key = buttons.GetChildAt(i);
 
-                if (a != null && (a.Visibility == ViewStates.Visible))
+                if (key != null && (key.Visibility == ViewStates.Visible))
                 {
 
-                    if (a.Tag != null)
+                    if (key.Tag != null)
                     {
-                        ((PianoButton)a.Tag).pressed = false;
+                        ((PianoButton)key.Tag).pressed = false;
                     }
 
 
                 }
                 else
                 {
-                    a.DispatchTouchEvent(e);
+                    key.DispatchTouchEvent(e);
                 }
             }
 
@@ -418,15 +418,15 @@ namespace bellavel
 
                 for (int j = 0; j < buttons.ChildCount; ++j)
                 {
-                    View a = buttons.GetChildAt(j);
+                    View key = buttons.GetChildAt(j);
 
-                    if (a != null && (a.Visibility == ViewStates.Visible) && a.Tag != null)
+                    if (key != null && (key.Visibility == ViewStates.Visible) && key.Tag != null)
                     {
-                        PianoButton pb = (PianoButton)a.Tag;
+                        PianoButton pb = (PianoButton)key.Tag;
 
                         if (pb.top)
                         {
-                            if (Inside(a, x, y, 0))
+                            if (Inside(key, x, y, 0))
                             {
                                 // A pointer still inside a key on Up, Cancel, or its own PointerUp
                                 // does not press it, which releases the key.
@@ -454,17 +454,17 @@ namespace bellavel
 
                     for (int j = 0; j < buttons.ChildCount; ++j)
                     {
-                        View a = buttons.GetChildAt(j);
+                        View key = buttons.GetChildAt(j);
 
-                        if (a != null && (a.Visibility == ViewStates.Visible) && a.Tag != null)
+                        if (key != null && (key.Visibility == ViewStates.Visible) && key.Tag != null)
                         {
-                            PianoButton pb = (PianoButton)a.Tag;
+                            PianoButton pb = (PianoButton)key.Tag;
 
                             if (!pb.top)
                             {
                                 // Big keys are hit-tested with spacing/2 added on each side, so
                                 // touches in the gaps between keys still land on a key.
-                                if (Inside(a, x, y, spacing / 2))
+                                if (Inside(key, x, y, spacing / 2))
                                 {
                                     if (e.Action != MotionEventActions.Cancel && e.Action != MotionEventActions.Up)
                                     {
@@ -488,11 +488,11 @@ namespace bellavel
 
             for (int j = 0; j < buttons.ChildCount; ++j)
             {
-                View a = buttons.GetChildAt(j);
+                View key = buttons.GetChildAt(j);
 
-                if (a != null && (a.Tag != null) && (a.Visibility == ViewStates.Visible))
+                if (key != null && (key.Tag != null) && (key.Visibility == ViewStates.Visible))
                 {
-                    PianoButton pb = (PianoButton)a.Tag;
+                    PianoButton pb = (PianoButton)key.Tag;
 
                     bool isInTheBoard = state.isNoteOn(pb.note);
 
@@ -500,7 +500,7 @@ namespace bellavel
                     // release.
                     if (pb.last != pb.pressed)
                     {
-                        a.Pressed = pb.pressed;
+                        key.Pressed = pb.pressed;
                         activity.BellaVel()?.playMidiNoteAsync(pb.note, pb.pressed ? 100 : 0);
                     }
 
@@ -511,10 +511,10 @@ namespace bellavel
                     // A key the device reports as sounding stays lit even when no finger holds it.
                     if (isInTheBoard)
                     {
-                        a.Pressed = true;
+                        key.Pressed = true;
                     }
 
-                    a.Invalidate();
+                    key.Invalidate();
                 }
             }
 
